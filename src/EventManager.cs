@@ -32,6 +32,23 @@ public enum MyEvent
 	SummonUpdate,
 	CreateMagician,
 	HighScore,
+	UpdateRes,
+	UpdateCoin,
+	ExpUpdate,
+	LvUp,
+	Dead,
+	Heal,
+	Damage,
+	ReReward,
+	ReTarget,
+	MonDead,
+	NextFloor,
+	Mastery_Update,
+	PetUpdate,
+	NoGem,
+	NoCan,
+	Critical,
+	RewardVideoDone,
 }
 
 public class EventManager : MonoBehaviour

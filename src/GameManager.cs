@@ -9,6 +9,10 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using CodeStage.AntiCheat.Detectors;
 using ScottGarland;
 
+public enum BattleStatus { Normal, BeforeBoss, Boss }
+
+public enum BossSkill { Clone, Summon, Heal, Stun }
+
 public class GameManager : MonoBehaviour
 {
     static public GameManager Instance = null;

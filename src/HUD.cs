@@ -8,6 +8,8 @@ using TMPro;
 using DG.Tweening;
 using UnityEngine;
 
+public enum HudType { DMG, SKL, DMG2, COIN, Cri, Heal }
+
 public class HUD : MonoBehaviour
 {
     public HudType Type;

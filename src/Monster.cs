@@ -11,6 +11,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 
+public enum DmgType { Normal, Skill }
+
+public enum EffectType { None, Slow, Stun, Vamp }
+
 public class Monster : MonoBehaviour
 {
     public SpriteRenderer img_Head;

@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using SA.Analytics.Google;
 
+public enum Msg { Dmg, Atk, Dead, Win, Start }
+
 public class MyCharacter : MonoBehaviour
 {
     public int EnemyNDefault = 30;

@@ -6,6 +6,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
+/// <summary>Indexes GameManager.Mastery_Point: 0 offense, 1 defense, 2 utility.</summary>
+public enum MasteryType { Insurance = 1, Magic = 2 }
+
 public class Popup_Mastery : MonoBehaviour
 {
     public Image bg;

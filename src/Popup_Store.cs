@@ -6,6 +6,9 @@ using UnityEngine.UI;
 using SA.Analytics.Google;
 using ScottGarland;
 
+/// <summary>Speed, attack and coin, as GameManager.RemainBuffTime reads them.</summary>
+public enum Buff_type { 速度, 武器, 鎧 }
+
 public class Popup_Store : MonoBehaviour
 {
 
