@@ -70,10 +70,13 @@ namespace ScottGarland
             return a * b;
         }
 
-        // a times the float's exact value, truncated toward zero.
+        // a times the float as its shortest decimal shows it (1.01f is 1.01), truncated toward zero.
         public static BigInteger Multiply(BigInteger a, float f)
         {
-            return new BigInteger(MultiplyExact(a.value, f));
+            decimal d = (decimal)f;
+            int scale = 0;
+            while (d != decimal.Truncate(d)) { d *= 10; scale++; }
+            return new BigInteger(a.value * new Numerics.BigInteger(d) / Numerics.BigInteger.Pow(10, scale));
         }
 
         // The power truncated to a whole number.
