@@ -39,7 +39,8 @@ public static class Scenes
     {
         string[] names = { "Character", "Monster", "Weapon", "EnemyWeapon", "Dead", "Wall", "Item", "Detect", "Arrow", "Skill" };
         for (int i = 0; i < names.Length; i++) EngineHost.SetLayerName(Character + i, names[i]);
-        var meets = new[] { (Character, EnemyWeapon), (Character, Arrow), (Weapon, Monster), (Weapon, Item), (Detect, Monster), (Arrow, Wall), (Skill, Item) };
+        var meets = new[] { (Character, EnemyWeapon), (Character, Arrow), (Weapon, Monster), (Weapon, Item), (Detect, Monster), (Arrow, Wall), (Skill, Item),
+            (Character, Wall), (Monster, Wall), (Dead, Wall) };
         for (int a = 0; a < 32; a++)
             for (int b = 0; b < 32; b++)
                 Physics2D.IgnoreLayerCollision(a, b, !meets.Contains((a, b)) && !meets.Contains((b, a)));
@@ -133,6 +134,7 @@ public static class Scenes
         GameObject w = Obj(name, parent, true, tag, layer);
         w.AddComponent<Animator>().speed = speed;
         w.AddComponent<CircleCollider2D>().radius = reach;
+        w.GetComponent<CircleCollider2D>().isTrigger = true;
         w.AddComponent<WeaponSwing>();
         return w;
     }
@@ -248,6 +250,7 @@ public static class Scenes
         GameObject pot = Obj("Pot", null, false, "Item", Item);
         pot.AddComponent<SpriteRenderer>();
         pot.AddComponent<CircleCollider2D>().radius = 0.4f;
+        pot.GetComponent<CircleCollider2D>().isTrigger = true;
         Fill(pot.AddComponent<Object_Item>());
         lift.potPool = Pool("PotGenerator", null, pot);
         Fill(lift, ("potimgs", 3));
@@ -257,11 +260,13 @@ public static class Scenes
         GameObject bullet = Obj("Bullet", null, false, "Bullet", Arrow);
         bullet.AddComponent<Rigidbody2D>();
         bullet.AddComponent<CircleCollider2D>().radius = 0.15f;
+        bullet.GetComponent<CircleCollider2D>().isTrigger = true;
         Fill(bullet.AddComponent<Bullet>());
         Pool("BulletGenerator", null, bullet);
         GameObject clone = Obj("Clone", null, false, "Skill", Skill);
         Add<SpriteRenderer>("sprite", clone.transform);
         clone.AddComponent<CircleCollider2D>().radius = 0.4f;
+        clone.GetComponent<CircleCollider2D>().isTrigger = true;
         Pool("CloneGenerator", null, clone);
 
         // monsters and bosses
@@ -432,7 +437,7 @@ public static class Scenes
         mc.ComboKillLabel = Add<TMPro.TextMeshProUGUI>("ComboKillLabel", mc.Combo.transform);
         mc.MsgTalk = Add<Text>("MsgTalk", hero.transform);
         mc.TileData = Add<CreativeSpore.SuperTilemapEditor.STETilemap>("Tilemap", null);
-        Fill(mc, ("gradients", 4), ("Eq_Weapons", 10), ("Eq_Armors", 10), ("Eq_Hoods", 10), ("Eq_Helmet", 16), ("Eq_Tails", 16),
+        Fill(mc, ("gradients", 4), ("Eq_Weapons", 20), ("Eq_Armors", 20), ("Eq_Hoods", 20), ("Eq_Helmet", 16), ("Eq_Tails", 16),
             ("maps", 10), ("monHeads", 10), ("monBodys", 10), ("monBows", 10), ("monArrows", 10), ("monWeapons", 10),
             ("monHeadsBoss", 10), ("monBodysBoss", 10), ("monWeaponsBoss", 10));
         mc.NearEnemys = null;

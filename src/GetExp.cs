@@ -38,7 +38,7 @@ public class GetExp : MonoBehaviour
             tempPrefab.GetComponent<CoinMove>().Init(Target);
         }
 
-        StartCoroutine(addExp(1));
+        StartCoroutine(addExp(value));
     }
 
     private IEnumerator addExp(BigInteger value)

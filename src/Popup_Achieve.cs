@@ -59,10 +59,17 @@ public class Popup_Achieve : MonoBehaviour
             locks[i].SetActive(!GM.AchieveCanGet[i]);
         }
 
-        Desces[0].text = LocalizeManager.Instance.translate("achievement1") + " Lv." + (GM.AchieveLv[0]+1)
-        + "\n ( " + (int)GM.AscendMaxF + "F/" + GM.achGoal1[GM.AchieveLv[0]] + "F )";
+        if (GM.AchieveLv[0] <= 9)
+        {
+            Desces[0].text = LocalizeManager.Instance.translate("achievement1") + " Lv." + (GM.AchieveLv[0]+1)
+            + "\n ( " + (int)GM.AscendMaxF + "F/" + GM.achGoal1[GM.AchieveLv[0]] + "F )";
 
-        gages[0].fillAmount = (int)GM.AscendMaxF * 1f / GM.achGoal1[GM.AchieveLv[0]];
+            gages[0].fillAmount = (int)GM.AscendMaxF * 1f / GM.achGoal1[GM.AchieveLv[0]];
+        }
+        else
+        {
+            Desces[0].text = string.Empty;
+        }
 
         Desces[1].text = Result(1, (int)GM.SkillUseNum, GM.achGoal2);
         Desces[2].text = Result(2, (int)GM.KillMonNum, GM.achGoal3);

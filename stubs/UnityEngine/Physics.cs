@@ -114,6 +114,11 @@ namespace UnityEngine
                 rb.force = Vector2.zero;
                 rb.velocity *= 1f / (1f + rb.drag * dt);
                 if (rb.velocity.sqrMagnitude > 0) rb.transform.position += (Vector3)(rb.velocity * dt);
+                if (rb.bodyType == RigidbodyType2D.Dynamic && Blocked(rb))
+                {
+                    rb.transform.position -= (Vector3)(rb.velocity * dt);
+                    rb.velocity = Vector2.zero;
+                }
             }
 
             List<Collider2D> cols = Live();
@@ -124,7 +129,7 @@ namespace UnityEngine
                 {
                     Collider2D a = cols[i], b = cols[j];
                     Rigidbody2D ra = bodies[a], rb = bodies[b];
-                    if (ra == rb || ignored[a.gameObject.layer, b.gameObject.layer] || !Overlap(a, b)) continue;
+                    if (ra == rb || (!a.isTrigger && !b.isTrigger) || ignored[a.gameObject.layer, b.gameObject.layer] || !Overlap(a, b)) continue;
                     now.Add((a, b));
                 }
             foreach (var (a, b) in now)
@@ -135,6 +140,14 @@ namespace UnityEngine
                 Notify(b, a, msg);
             }
             touching = now;
+        }
+
+        /// <summary>A dynamic body may not move into a solid collider that has no body of its own (a wall).</summary>
+        static bool Blocked(Rigidbody2D rb)
+        {
+            List<Collider2D> own = rb.GetComponentsInChildren<Collider2D>().Where(c => !c.isTrigger && c.enabled).ToList();
+            return own.Count > 0 && Live().Any(w => !w.isTrigger && w.attachedRigidbody == null
+                && own.Any(c => !ignored[c.gameObject.layer, w.gameObject.layer] && Overlap(c, w)));
         }
 
         static void Notify(Collider2D self, Collider2D other, string message)

@@ -1,0 +1,124 @@
+using System.IO;
+using System.Linq;
+using ScottGarland;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class BattleTests
+{
+    [Fact]
+    public void NewGame_IntroFillsThenFloorOneOpensWithTheTutorialCat()
+    {
+        DataDir = Directory.CreateTempSubdirectory("game").FullName;
+        Scenes.Launch(DataDir);
+        float gage = 0;
+        while (EngineHost.ActiveScene != Scenes.Main)
+        {
+            EngineHost.Frame();
+            if (Find<LoadScene>() is LoadScene load) gage = load.gage.fillAmount;
+        }
+        Assert.True(gage >= 1f);
+        Wait(2);
+        string screen = Host.Show();
+        foreach (string label in new[] { "CurrentFloor: 1F", "RemainKill: 30", "CharacterLvLabel: 1", "CoinLabel: 0", "GemLabel: 0" })
+            Assert.Contains(label, screen);
+        Assert.Contains("tutoTalk: " + LocalizeManager.Instance.translate("tuto_1"), screen);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AutoBattle_KillsDropCoinsAndExperienceAndLevelUp()
+    {
+        Launch();
+        SkipTutorial();
+        bool hurt = false;
+        for (int i = 0; i < 30 * 60; i++)
+        {
+            EngineHost.Frame();
+            hurt |= MC.HpGage.localScale.x < 1;
+        }
+        Assert.True(GM.KillMonNum >= 11);
+        Assert.Equal(30 - (int)GM.KillMonNum, MC.remainEnemyN);
+        Assert.Equal(GM.CurrentMoney(), Find<UIManager>().CoinLabel.text);
+        Assert.True(GM.Coin >= 4 * GM.KillMonNum);
+        Assert.True(GM.CharacterLv >= 2);
+        Assert.True(hurt);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Monster_TakesHalfToFullDamageAndDropsFourToSixCoinsTimesItsFloor()
+    {
+        Launch();
+        Wait(4);
+        Monster mon = Find<Monster>();
+        MC.NearEnemys = mon.transform;
+        var dealt = new System.Collections.Generic.HashSet<string>();
+        BigInteger before = GM.Coin;
+        for (int i = 0; i < 10 && !mon.isDead; i++)
+        {
+            mon.Hit(GM.Damage, DmgType.Normal, EffectType.None, EffectType.None);
+            dealt.Add(Object.FindObjectsOfType<HUD>().Last(h => h.Type == HudType.DMG).Label.text);
+        }
+        Assert.Subset(new System.Collections.Generic.HashSet<string> { "6", "8" }, dealt);
+        Wait(1);
+        BigInteger got = GM.Coin - before;
+        Assert.True(got >= 4 && got <= 6, got.ToString());
+    }
+
+    [Fact]
+    public void Combo_ThreeQuickKillsShowIt()
+    {
+        Launch();
+        SkipTutorial();
+        Until(() => Find<Generator>().Enemys.Count >= 3);
+        foreach (GameObject mon in Find<Generator>().Enemys.Take(3).ToList())
+            mon.GetComponent<Monster>().Hit(new BigInteger(1000), DmgType.Skill, EffectType.None, EffectType.None);
+        Wait(0.5f);
+        Assert.True(MC.Combo.activeSelf);
+        Assert.Equal("WOW!", MC.ComboLabel.text);
+        Assert.Equal("3 KILL!", MC.ComboKillLabel.text);
+    }
+
+    [Fact]
+    public void Experience_IsTheValueItsDropperPasses()
+    {
+        Launch();
+        Find<GetExp>().GenExp(Vector3.zero, 3, 5);
+        Wait(1);
+        Assert.Equal("5", GM.CharacterExpCurrent.ToString());
+    }
+
+    [Fact]
+    public void Pot_BrokenByTheWeaponGivesCoinsAndExperience()
+    {
+        Launch();
+        SkipTutorial();
+        Until(() => !MC.isLifting);
+        Object_Item pot = Object.FindObjectsOfType<Object_Item>().First();
+        pot.transform.position = MC.transform.position;
+        BigInteger coins = GM.Coin;
+        Until(() => !pot.GetComponent<SpriteRenderer>().enabled, 10);
+        Wait(1);
+        Assert.True(GM.Coin > coins);
+    }
+
+    [Fact]
+    public void FloorClear_SavesRidesUpAndSubmitsTheNewFloor()
+    {
+        Launch();
+        SkipTutorial();
+        Strong();
+        MC.remainEnemyN = 1;
+        Until(() => GM.Floor == 2 && !MC.isLifting);
+        Assert.Equal(2, (int)GM.MaxFloor);
+        Assert.Contains("2F", Host.Show());
+        Assert.Equal(20, Object.FindObjectsOfType<Object_Item>().Length);
+        Assert.Contains("[leaderboard] floor: submitted 2", Log.ToString());
+        Until(() => Find<Generator>().Enemys.Count > 0, 5);
+        Assert.Contains("\"Floor\"", PlayerPrefs.GetString("DataJson"));
+        NoErrors();
+    }
+}
