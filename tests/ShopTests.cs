@@ -1,0 +1,200 @@
+using System.Linq;
+using ScottGarland;
+using UnityEngine;
+using Xunit;
+using static Play;
+
+public class ShopTests
+{
+    static void Shop(int gems)
+    {
+        Launch();
+        SkipTutorial();
+        GM.AddGem(gems);
+        Do("open Popup_Store");
+    }
+
+    [Theory]
+    [InlineData("BuyBuffAtk", 1)]
+    [InlineData("BuyBuffCoin", 2)]
+    [InlineData("BuyBuffSpeed", 0)]
+    public void Buffs_TenGemsBuyAnHourShownCountingDown(string buy, int type)
+    {
+        Shop(10);
+        Assert.StartsWith("tapped", Do("tap Popup_Store." + buy + " false"));
+        Assert.Equal(0, (int)GM.Gem);
+        Wait(1.2f);
+        Popup_Store store = Find<Popup_Store>();
+        Assert.Equal("59:58", store.buffTime[type].text);
+        Assert.Equal("59:58", Find<UIManager>().sidebuffT[type].text);
+        if (type == 0) Assert.Equal(1.5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void Buffs_DoubleTheAttackAndTheCoins()
+    {
+        Launch();
+        SkipTutorial();
+        Until(() => Find<Monster>() != null);
+        Monster mon = Find<Monster>();
+        GM.buffTime_Atk = 3600;
+        GM.buffTime_Coin = 3600;
+        Wait(0.1f);
+        MC.NearEnemys = mon.transform;
+        BigInteger coins = GM.Coin;
+        mon.Hit(GM.Damage, DmgType.Normal, EffectType.None, EffectType.None);
+        string dealt = Object.FindObjectsOfType<HUD>().Last(h => h.Type == HudType.DMG).Label.text;
+        Assert.True(dealt == "12" || dealt == "16", dealt);
+        mon.Hit(new BigInteger(1000), DmgType.Skill, EffectType.None, EffectType.None);
+        Wait(1);
+        Assert.InRange(int.Parse((GM.Coin - coins).ToString()), 8, 12);
+    }
+
+    [Fact]
+    public void Buffs_TooFewGemsOpenTheGemTab_AndAnAdGivesTheSameBuff()
+    {
+        Shop(9);
+        Do("tap Popup_Store.BuyBuffAtk false");
+        Assert.Equal(9, (int)GM.Gem);
+        Assert.Equal(0f, (float)GM.buffTime_Atk);
+        Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
+        Do("tap Popup_Store.BuyBuffCoin true");
+        Assert.Equal(3600f, (float)GM.buffTime_Coin);
+        Assert.Contains("video ad", Log.ToString());
+        GM.skipAds = true;
+        Do("tap Popup_Store.BuyBuffSpeed true");
+        Assert.Equal(3600f, (float)GM.buffTime_speed);
+    }
+
+    [Theory]
+    [InlineData(0, 10, "99", 0)]
+    [InlineData(1, 30, "495", 0)]
+    [InlineData(2, 100, "1980", 0)]
+    [InlineData(2, 99, "0", 99)]
+    public void GemToCoin_PaysThreeFifteenOrSixtyTimesTheUpgradeCosts(int n, int gems, string coins, int left)
+    {
+        Shop(gems);
+        Do("tap Popup_Store.GemtoCoin " + n);
+        Wait(0.1f);
+        Assert.Equal((coins, left), (GM.Coin.ToString(), (int)GM.Gem));
+    }
+
+    [Theory]
+    [InlineData(0, 10, 1, 0)]
+    [InlineData(1, 30, 5, 0)]
+    [InlineData(2, 200, 50, 0)]
+    [InlineData(2, 199, 0, 199)]
+    public void GemToCan(int n, int gems, int cans, int left)
+    {
+        Shop(gems);
+        Do("tap Popup_Store.GemtoCan " + n);
+        Assert.Equal((cans, left), ((int)GM.Can, (int)GM.Gem));
+    }
+
+    [Fact]
+    public void InAppPurchase_UnpaidGrantsNothing_PaidGrantsWhatTheIdNames()
+    {
+        Shop(0);
+        Do("tap Popup_Store.Buy_IAP gem_100", "tap Popup_Store.Buy_IAP vip");
+        Assert.Equal(0, (int)GM.Gem);
+        Assert.False(GM.isVIP);
+        try
+        {
+            Billing.IsPaid = id => true;
+            Do("tap Popup_Store.Buy_IAP gem_100", "tap Popup_Store.Buy_IAP vip", "tap Popup_Store.Buy_IAP skipads");
+            Assert.Equal(100, (int)GM.Gem);
+            Assert.True(GM.isVIP && GM.skipAds);
+        }
+        finally { Billing.IsPaid = id => false; }
+    }
+
+    [Fact]
+    public void Costumes_FiftyGemsDrawAHelmetToWearForItsBonus()
+    {
+        Launch();
+        SkipTutorial();
+        GM.AddGem(50);
+        Do("open Popup_Costume");
+        Assert.StartsWith("tapped", Do("tap Popup_Costume.GotchaHelmet"));
+        Assert.Equal(0, (int)GM.Gem);
+        int n = GM.MyHelmets.Single();
+        Popup_Costume pop = Find<Popup_Costume>();
+        Assert.Equal(GM.Grade_helmet[n] + 1, pop.p_Stars.Count(s => s.activeSelf));
+        Assert.Equal(LocalizeManager.Instance.translate("cat_head_" + (n - 1)), pop.p_title.text);
+        Wait(1.1f);
+        Assert.True(pop.pop2.activeSelf);
+
+        BigInteger before = GM.Damage;
+        Assert.StartsWith("tapped", Do("tap CostumeCell.Eq"));
+        Assert.Equal(n, (int)GM.Helmet);
+        float[] percent = { 0.01f, 0.03f, 0.05f, 0.07f, 0.1f };
+        Assert.Equal(BigInteger.Multiply(new BigInteger(8), 1 + percent[GM.Grade_helmet[n]]).ToString(), GM.Damage.ToString());
+        Assert.Same(MC.Eq_Helmet[n], MC.Eq_Head.sprite);
+        Do("tap CostumeCell.UnEq");
+        Assert.Equal(0, (int)GM.Helmet);
+        Assert.Equal(before.ToString(), GM.Damage.ToString());
+        NoErrors();
+    }
+
+    [Fact]
+    public void Costumes_TooFewGemsOpenTheStore_AndAllOwnedHidesTheDraw()
+    {
+        Launch();
+        SkipTutorial();
+        GM.AddGem(49);
+        Do("open Popup_Costume", "tap Popup_Costume.GotchaTail");
+        Assert.Equal(49, (int)GM.Gem);
+        Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
+        for (int i = 1; i < 16; i++) GM.MyTails.Add(i);
+        Any<Popup_Costume>().ShowEq();
+        Assert.False(Any<Popup_Costume>().btn_tail.activeSelf);
+        Assert.True(Any<Popup_Costume>().btn_helmet.activeSelf);
+    }
+
+    [Fact]
+    public void Mastery_PointsUpgradeWithinLimitsAndResetForGems()
+    {
+        Launch();
+        SkipTutorial();
+        GM.CharacterLv = 2;
+        Do("open Popup_Mastery", "tap Popup_Mastery.Select0 1", "tap Popup_Mastery.Upgrade");
+        Assert.Equal(1, (int)GM.Mastery_Point(0)[1]);
+        Assert.Equal(0.2f * 0.2f, (float)GM.Status_Cri, 3);
+        Do("tap Popup_Mastery.Select0 2", "tap Popup_Mastery.Upgrade");
+        Assert.Equal(0, (int)GM.Mastery_Point(0)[2]);
+        Do("tap Popup_Mastery.Select0 1", "tap Popup_Mastery.Upgrade", "tap Popup_Mastery.Upgrade");
+        Assert.Equal(2, (int)GM.Mastery_Point(0)[1]);
+        Assert.Equal("Point : 0", Find<Popup_Mastery>().remainPointLabel.text);
+
+        GM.AddGem(9);
+        Do("tap Popup_Mastery.ResetMastery");
+        Assert.Equal(2, (int)GM.Mastery_Point(0)[1]);
+        GM.AddGem(1);
+        Do("tap Popup_Mastery.ResetMastery");
+        Assert.Equal((0, 0), ((int)GM.Mastery_Point(0)[1], (int)GM.Gem));
+        Assert.Equal(2, GM.RemainMasteryPoint());
+    }
+
+    [Fact]
+    public void Pets_BuyForGemsThenEquipToFollowAndApply()
+    {
+        Launch();
+        SkipTutorial();
+        GM.AddGem(200);
+        Do("open Popup_Pet");
+        Assert.StartsWith("tapped", Do("tap PetCell0/PetCell.Buy"));
+        Assert.True(GM.BuyPets[0]);
+        Assert.Equal(50, (int)GM.Gem);
+        Do("tap PetCell2/PetCell.Buy");
+        Assert.False(GM.BuyPets[2]);
+        Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
+        BigInteger coin = GM.MonCoin;
+        Do("tap PetCell0/PetCell.Equip true");
+        Assert.True(MC.PetObj[0].activeSelf);
+        GM.SetMonStatus();
+        Assert.True(GM.MonCoin >= coin);
+        Do("tap PetCell0/PetCell.Equip false");
+        Assert.False(MC.PetObj[0].activeSelf);
+        NoErrors();
+    }
+}
