@@ -111,13 +111,13 @@ public class BattleTests
         Launch();
         SkipTutorial();
         Strong();
-        MC.remainEnemyN = 1;
         Until(() => GM.Floor == 2 && !MC.isLifting);
         Assert.Equal(2, (int)GM.MaxFloor);
         Assert.Contains("2F", Host.Show());
         Assert.Equal(20, Object.FindObjectsOfType<Object_Item>().Length);
         Assert.Contains("[leaderboard] floor: submitted 2", Log.ToString());
-        Until(() => Find<Generator>().Enemys.Count > 0, 5);
+        int kills = GM.KillMonNum;
+        Until(() => GM.KillMonNum > kills, 5);
         Assert.Contains("\"Floor\"", PlayerPrefs.GetString("DataJson"));
         NoErrors();
     }

@@ -14,12 +14,12 @@ public static class Play
     public static readonly StringBuilder Log = new StringBuilder();
     public static string DataDir;
 
-    /// <summary>A new install (empty data folder) unless a folder is given, then the game scene.</summary>
+    /// <summary>A new install (empty data folder, clock as it is) unless a folder is given, then the game scene.</summary>
     public static void Launch(string dataDir = null, int seed = 1)
     {
+        if (dataDir == null) EngineHost.ClockShift = TimeSpan.Zero;
         DataDir = dataDir ?? Directory.CreateTempSubdirectory("game").FullName;
         Log.Clear();
-        EngineHost.ClockShift = TimeSpan.Zero;
         Scenes.Launch(DataDir, seed);
         EngineHost.Log = s => Log.AppendLine(s);
         EngineHost.Run(3);
@@ -42,8 +42,20 @@ public static class Play
         Assert.True(condition(), "timed out");
     }
 
-    /// <summary>Past the tutorial, so that it does not wait on the player.</summary>
-    public static void SkipTutorial() { GM.TutoComplete = true; GM.Tutoprogress = 15; }
+    /// <summary>Past the tutorial, so that it does not wait on the player, and the hero out of the lift.</summary>
+    public static void SkipTutorial()
+    {
+        GM.TutoComplete = true;
+        GM.Tutoprogress = 15;
+        Until(() => !MC.isLifting, 5);
+    }
+
+    /// <summary>No fighting: the hero waits and the wave is gone, so that only the tested coins come in.</summary>
+    public static void Calm()
+    {
+        MC.isWait = true;
+        Find<Generator>().off();
+    }
 
     /// <summary>A hero strong enough to clear floors on its own.</summary>
     public static void Strong(int level = 60)

@@ -102,6 +102,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g.components.ToArray())
                 {
+                    if (c is Rigidbody2D body && !nowActive) body.velocity = body.force = Vector2.zero;   // an inactive body leaves the physics world
                     if (!(c is MonoBehaviour mb)) continue;
                     if (nowActive)
                     {
