@@ -205,7 +205,7 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized)
+                    if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
                         f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
@@ -317,7 +317,6 @@ namespace UnityEngine
             GUI.EndFrame();
             Time.time += Time.deltaTime;
             Time.unscaledTime += dt;
-            Time.frameCount++;
             EngineHost.elapsed += dt;
             foreach (Object o in destroyQueue.ToList()) DestroyNow(o);
             destroyQueue.Clear();

@@ -16,10 +16,8 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime => deltaTime;
-        public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; }
     }
 
     public static class Application
@@ -46,7 +44,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => EngineHost.Log("[log] " + message);
-        public static void LogWarning(object message) => EngineHost.Log("[warning] " + message);
         public static void LogError(object message) => EngineHost.Log("[error] " + message);
         public static void LogException(Exception e)
         {
@@ -55,7 +52,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Escape, Space, Return, Backspace, Menu }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {
@@ -91,10 +88,6 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetString(string key, string value) { Data[key] = value; Save(); }
-        public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out string v) ? int.Parse(v) : defaultValue;
-        public static void SetInt(string key, int value) => SetString(key, value.ToString());
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { Data.Remove(key); Save(); }
         public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save()
         {
@@ -111,7 +104,7 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type type) =>
                 type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized)
+                    .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
                     .Cast<MemberInfo>().ToList();
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
@@ -153,12 +146,13 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
+    public class Camera : Behaviour { }
     public class Sprite : Object { }
     public class Material : Object { }
     public class Texture2D : Object { public Texture2D(int width, int height) { } }
     public class AudioClip : Object { }
 
-    public class Camera : Behaviour { public static Camera main => Object.FindObjectOfType<Camera>(); }
+
 
     public class Renderer : Component
     {
@@ -186,10 +180,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = enabled;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }

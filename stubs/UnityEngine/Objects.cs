@@ -30,7 +30,6 @@ namespace UnityEngine
             if (go) go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject src = original as GameObject ?? (original as Component).gameObject;
@@ -62,10 +61,6 @@ namespace UnityEngine
             components.Add(transform);
             Engine.objects.Add(this);
         }
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types) AddComponent(t);
-        }
 
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfField;
@@ -94,7 +89,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             transform.Descendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
                 .SelectMany(t => t.gameObject.components).OfType<T>().ToArray();
@@ -116,7 +110,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => gameObject.tag == t;
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>()
         {
@@ -169,14 +162,10 @@ namespace UnityEngine
             return co;
         }
         public void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
-        public void StopAllCoroutines() { foreach (var co in Engine.coroutines) if (co.owner == this) co.done = true; }
 
         /// <summary>Calls the method by name after time seconds of game time.</summary>
         public void Invoke(string methodName, float time) =>
             Engine.invokes.Add(new Engine.Pending { owner = this, method = methodName, due = Time.time + time });
-        public void CancelInvoke() => Engine.invokes.RemoveAll(p => p.owner == this);
-
-        public static void print(object message) => Debug.Log(message);
 
         internal Action Message(string method)
         {
@@ -194,7 +183,7 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform parentField;
         internal readonly List<Transform> children = new List<Transform>();
@@ -204,8 +193,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public Transform root => parentField == null ? this : parentField.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -226,7 +213,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0 ? a : a / b;
 
-        public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentField == null) return;
@@ -252,7 +238,6 @@ namespace UnityEngine
                 foreach (Transform d in c.Descendants()) yield return d;
         }
         internal string Path() => parentField == null ? name : parentField.Path() + "/" + name;
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         internal Matrix LocalToWorld => parentField == null
             ? Matrix.TRS(localPositionField, localRotationField, localScaleField)
@@ -275,9 +260,7 @@ namespace UnityEngine
         public Vector3 localScale { get => localScaleField; set => localScaleField = value; }
         public Vector3 lossyScale => parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField);
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 TransformPoint(Vector3 p) => LocalToWorld.MultiplyPoint(p);
-        public Vector3 InverseTransformPoint(Vector3 p) => LocalToWorld.Inverse().MultiplyPoint(p);
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
             position += relativeTo == Space.World ? translation : rotation * translation;
@@ -287,7 +270,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 sizeDelta;
     }
 
     public class YieldInstruction { }
@@ -308,7 +290,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitUntil : YieldInstruction
     {
@@ -319,5 +300,4 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }

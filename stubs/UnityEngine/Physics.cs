@@ -8,13 +8,14 @@ namespace UnityEngine
     public enum ForceMode2D { Force, Impulse }
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
-    public class PhysicsMaterial2D : Object { public float bounciness, friction; }
+    public class PhysicsMaterial2D : Object { }
+
+
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
         public float drag;
-        public float mass = 1f;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public PhysicsMaterial2D sharedMaterial;
         internal Vector2 force;
@@ -22,7 +23,7 @@ namespace UnityEngine
         public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
         public void AddForce(Vector2 f, ForceMode2D mode)
         {
-            if (mode == ForceMode2D.Impulse) velocity += f / mass;
+            if (mode == ForceMode2D.Impulse) velocity += f;
             else force += f;
         }
     }
@@ -75,7 +76,6 @@ namespace UnityEngine
             ignored[layer1, layer2] = ignore;
             ignored[layer2, layer1] = ignore;
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
         internal static void Reset()
         {
@@ -110,7 +110,7 @@ namespace UnityEngine
             foreach (Rigidbody2D rb in Engine.objects.Where(g => !g.destroyed && g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody2D>()).Where(r => r != null).ToList())
             {
                 if (rb.bodyType == RigidbodyType2D.Static) { rb.velocity = Vector2.zero; continue; }
-                if (rb.bodyType == RigidbodyType2D.Dynamic) rb.velocity += rb.force / rb.mass * dt;
+                if (rb.bodyType == RigidbodyType2D.Dynamic) rb.velocity += rb.force * dt;   // a mass of 1, Unity's default
                 rb.force = Vector2.zero;
                 rb.velocity *= 1f / (1f + rb.drag * dt);
                 if (rb.velocity.sqrMagnitude > 0) rb.transform.position += (Vector3)(rb.velocity * dt);

@@ -4,14 +4,12 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
             foreach (UnityAction a in listeners.ToArray()) a();
@@ -27,10 +25,7 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 
-    public class PointerEventData
-    {
-        public Vector2 position;
-    }
+    public class PointerEventData { }
 }
 
 namespace UnityEngine.UI
@@ -43,7 +38,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text;
-        public int fontSize = 14;
     }
 
     public class Image : Graphic
