@@ -316,7 +316,7 @@ public static class Scenes
         gen.Number = 5;
         gen.Range = 3;
 
-        Add<SkillManager>("SkillManager", null);
+        SkillManager skills = Add<SkillManager>("SkillManager", null);
         Add<Cheat>("Cheat", null);
 
         // floating numbers
@@ -360,6 +360,7 @@ public static class Scenes
         Button(ui.gift1, ui, "ShowRewardPanel", "True");
         ui.gift2 = Obj("gift2", ui.transform);
         Button(ui.gift2, ui, "ShowRewardPanel", "False");
+        for (int i = 0; i < 2; i++) Button(Obj("SkillButton" + i, ui.transform), skills, "UseSkill", i.ToString());
         ui.CPShowObj = Obj("CPShowObj", ui.transform);
         Button(ui.CPShowObj, ui, "ShowCP");
         GameObject coinIcon = Obj("CoinIcon", ui.transform);

@@ -69,6 +69,22 @@ public class BattleTests
     }
 
     [Fact]
+    public void Arrow_ThatReachesTheHeroHurtsIt()
+    {
+        Launch();
+        SkipTutorial();
+        Calm();
+        MC.isWait = false;
+        GM.FullHP();
+        GameObject.Find("BulletGenerator").GetComponent<EZObjectPools.EZObjectPool>().TryGetNextObject(MC.transform.position, Quaternion.identity, out GameObject arrow);
+        arrow.SetActive(true);
+        Wait(0.1f);
+        Assert.True(GM.CurrentHP < GM.Armor);
+        Wait(0.5f);
+        Assert.False(arrow.activeSelf);
+    }
+
+    [Fact]
     public void Combo_ThreeQuickKillsShowIt()
     {
         Launch();

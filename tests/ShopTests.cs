@@ -180,21 +180,21 @@ public class ShopTests
     {
         Launch();
         SkipTutorial();
-        GM.AddGem(200);
-        Do("open Popup_Pet");
-        Assert.StartsWith("tapped", Do("tap PetCell0/PetCell.Buy"));
-        Assert.True(GM.BuyPets[0]);
-        Assert.Equal(50, (int)GM.Gem);
+        GM.AddGem(1650);
+        Do("open Popup_Pet", "tap PetCell0/PetCell.Buy");
+        Assert.StartsWith("tapped", Do("tap PetCell6/PetCell.Buy"));
+        Assert.True(GM.BuyPets[0] && GM.BuyPets[6]);
+        Assert.Equal(0, (int)GM.Gem);
         Do("tap PetCell2/PetCell.Buy");
         Assert.False(GM.BuyPets[2]);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
-        BigInteger coin = GM.MonCoin;
-        Do("tap PetCell0/PetCell.Equip true");
-        Assert.True(MC.PetObj[0].activeSelf);
-        GM.SetMonStatus();
-        Assert.True(GM.MonCoin >= coin);
-        Do("tap PetCell0/PetCell.Equip false");
-        Assert.False(MC.PetObj[0].activeSelf);
+        Do("tap PetCell6/PetCell.Equip true", "wait 2");
+        Assert.True(MC.PetObj[6].activeSelf);
+        Assert.True(Vector2.Distance(MC.PetObj[6].transform.position, MC.Anim.transform.position) < 3);
+        Assert.Equal(1.05f, MC.Anim_Weapon.speed, 3);
+        Do("tap PetCell6/PetCell.Equip false");
+        Assert.False(MC.PetObj[6].activeSelf);
+        Assert.Equal(1f, MC.Anim_Weapon.speed, 3);
         NoErrors();
     }
 }
