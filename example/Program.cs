@@ -13,8 +13,9 @@ public static class Program
         string line;
         while (!EngineHost.HasQuit && (line = Console.ReadLine()) != null)
         {
+            if (line.Trim().Length > 0) Console.WriteLine("> " + line.Trim());
             string answer = Host.Do(line);
-            if (answer.Length > 0) Console.WriteLine("> " + line.Trim() + "\n" + answer);
+            if (answer.Length > 0) Console.WriteLine(answer);
         }
         if (!EngineHost.HasQuit) EngineHost.Quit();
     }

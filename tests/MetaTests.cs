@@ -201,6 +201,7 @@ public class MetaTests
         Do("tap Popup_Setting.Load");
         Assert.Contains("[popup] LOAD: COMPLETE", Host.Show());
         Do("answer Ok");
+        Until(() => EngineHost.ActiveScene == Scenes.Intro, 1);
         Until(() => EngineHost.ActiveScene == Scenes.Main, 10);
         Assert.Equal(9, GM.Floor);
         NoErrors();
@@ -271,6 +272,7 @@ public class MetaTests
         Wait(2);
         Assert.Contains("[popup] SYSTEM: Cheating Detected [Ok]", Host.Show());
         Do("answer Ok");
+        Until(() => EngineHost.ActiveScene == Scenes.Intro, 1);
         Until(() => EngineHost.ActiveScene == Scenes.Main, 10);
         Assert.Equal(6, GM.Floor);
     }
