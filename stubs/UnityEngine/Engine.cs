@@ -52,8 +52,7 @@ namespace UnityEngine
 
         internal static void Send(MonoBehaviour mb, string message, object arg)
         {
-            MethodInfo mi = FindMethod(mb.GetType(), message, new[] { arg.GetType() })
-                ?? FindMethod(mb.GetType(), message, new[] { typeof(Component).IsInstanceOfType(arg) ? typeof(Collider2D) : arg.GetType() });
+            MethodInfo mi = FindMethod(mb.GetType(), message, new[] { arg.GetType() });   // the binder takes a Collider2D parameter for any collider
             if (mi != null) Safe(() => mi.Invoke(mb, new[] { arg }));
         }
 
