@@ -44,6 +44,7 @@ public static class Scenes
         for (int a = 0; a < 32; a++)
             for (int b = 0; b < 32; b++)
                 Physics2D.IgnoreLayerCollision(a, b, !meets.Contains((a, b)) && !meets.Contains((b, a)));
+        Physics2D.queriesHitTriggers = false;
     }
 
     // ---------------- helpers ----------------

@@ -137,4 +137,17 @@ public class BattleTests
         Assert.Contains("\"Floor\"", PlayerPrefs.GetString("DataJson"));
         NoErrors();
     }
+
+    [Fact(Timeout = 60000)]
+    public async System.Threading.Tasks.Task BossFight_OnSeedZeroPlaysOnToTheNextFloorOrADeath_QueriesMissTriggers()
+    {
+        await System.Threading.Tasks.Task.Run(() =>
+        {
+            Launch(seed: 0);
+            Do("gui Money");
+            for (int i = 0; i < 12; i++) Do("tap UpgradeMenu.UpgradeWeapon " + (i < 3 ? 0 : 1));
+            Do("wait 35", "tap SkillManager.UseSkill 1", "wait 47");
+            Until(() => GM.Floor >= 4 || MC.isDead, 60);
+        });
+    }
 }

@@ -70,6 +70,8 @@ namespace UnityEngine
         internal static string[] layerNames = new string[32];
         static bool[,] ignored = new bool[32, 32];
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+        /// <summary>The project setting "Queries Hit Triggers": whether OverlapBox and Raycast see trigger colliders.</summary>
+        public static bool queriesHitTriggers = true;
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
@@ -161,7 +163,7 @@ namespace UnityEngine
         }
 
         public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle) =>
-            Live().FirstOrDefault(c => c.Radius > 0
+            Live().Where(c => queriesHitTriggers || !c.isTrigger).FirstOrDefault(c => c.Radius > 0
                 ? Overlap(c, point, size)
                 : BoxOverlap(point, size / 2, c.Center, c.HalfSize));
 
@@ -175,7 +177,7 @@ namespace UnityEngine
         /// <summary>Walks the ray in small steps and returns the first collider on a layer of the mask.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            List<Collider2D> cols = Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0).ToList();
+            List<Collider2D> cols = Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger)).ToList();
             Vector2 dir = direction.normalized;
             for (float t = 0; t <= distance; t += 0.05f)
             {
