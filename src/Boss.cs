@@ -220,7 +220,7 @@ public class Boss : MonoBehaviour {
                     }
                 }
                 float stun = 0;
-                if (GM.Pets[2])
+                if (GM.Pets[3])
                     stun = 0.03f;
                 if (UnityEngine.Random.value < stun + GM.m_value(1, 2))
                 {

@@ -1327,6 +1327,8 @@ public class GameManager : MonoBehaviour
             Tutoprogress = 0;
             Debug.Log("파일없음");
         }
+        SetExp();
+        statusInit();
     }
     //앱을 처음 키면 각종 변수 초기화
     private void SetDefault()

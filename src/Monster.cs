@@ -316,7 +316,7 @@ public class Monster : MonoBehaviour
                     Slow();
                 }
                 float value2 = 0;
-                if (GM.Pets[2])
+                if (GM.Pets[3])
                 {
                     value2 = 0.03f;
                 }

@@ -516,9 +516,9 @@ public class MyCharacter : MonoBehaviour
         int newWeapon = (int)GM.Lv_Weapon / (int)divideValue;
         int newArmor = (int)GM.Lv_Armor / (int)divideValue;
         int newHood = (int)GM.Lv_Hood / (int)divideValue;
-        CurrentWeaponN = newWeapon;
-        CurrentArmorN = newArmor;
-        CurrentHoodN = newHood;
+        CurrentWeaponN = newWeapon < Eq_Weapons.Length ? newWeapon : Eq_Weapons.Length - 1;
+        CurrentArmorN = newArmor < Eq_Armors.Length ? newArmor : Eq_Armors.Length - 1;
+        CurrentHoodN = newHood < Eq_Hoods.Length ? newHood : Eq_Hoods.Length - 1;
         ChangeBody();
         SM.ResetSkillCool();//쿨타임초기화
         GM.FullHP();

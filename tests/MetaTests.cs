@@ -194,12 +194,17 @@ public class MetaTests
         Assert.Contains("[popup] Google Play: Not Connected", Host.Show());
         Do("answer Ok");
         GM.Floor = 9;
+        GM.Lv_Weapon = 30;
+        GM.statusInit();
         Do("tap Popup_Setting.AskSave", "answer Yes");
         Assert.Contains("[popup] SAVE: COMPLETE", Host.Show());
         Do("answer Ok");
         GM.Floor = 2;
+        GM.Lv_Weapon = 1;
+        GM.statusInit();
         Do("tap Popup_Setting.Load");
         Assert.Contains("[popup] LOAD: COMPLETE", Host.Show());
+        Assert.Equal((30, "285", "9005"), ((int)GM.Lv_Weapon, GM.Damage.ToString(), GM.DamageCost.ToString()));
         Do("answer Ok");
         Until(() => EngineHost.ActiveScene == Scenes.Intro, 1);
         Until(() => EngineHost.ActiveScene == Scenes.Main, 10);

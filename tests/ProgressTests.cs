@@ -57,6 +57,15 @@ public class ProgressTests
         Assert.Same(MC.Eq_Weapons[1], MC.Eq_Weapon.sprite);
         Assert.Same(MC.Eq_Weapons[1], Find<UpgradeMenu>().CurrentWeapon.sprite);
         Assert.Same(MC.Eq_Weapons[2], Find<UpgradeMenu>().NextWeapon.sprite);
+
+        // a level past the last picture keeps the last one, and the hero is born and fights
+        GM.Lv_Armor = 150;
+        GM.Save();
+        Launch(DataDir);
+        SkipTutorial();
+        Assert.Equal(MC.Eq_Armors.Length - 1, MC.CurrentArmorN);
+        Until(() => GM.KillMonNum > 0, 20);
+        NoErrors();
     }
 
     [Fact]

@@ -195,6 +195,21 @@ public class ShopTests
         Do("tap PetCell6/PetCell.Equip false");
         Assert.False(MC.PetObj[6].activeSelf);
         Assert.Equal(1f, MC.Anim_Weapon.speed, 3);
+
+        // pet 3 stuns; none, or the evasion pet 2, does not
+        Until(() => Find<Monster>() != null);
+        Monster mon = Find<Monster>();
+        foreach (int pet in new[] { -1, 2, 3 })
+        {
+            for (int i = 0; i < 10; i++) GM.Pets[i] = i == pet;
+            bool stunned = false;
+            for (int i = 0; i < 200 && !stunned; i++)
+            {
+                mon.Hit(new BigInteger(0), DmgType.Normal, EffectType.None, EffectType.None);
+                stunned = mon.StunObj.activeSelf;
+            }
+            Assert.Equal(pet == 3, stunned);
+        }
         NoErrors();
     }
 }
