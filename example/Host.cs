@@ -16,7 +16,16 @@ public static class Host
         string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return string.Empty;
         string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
-        switch (words[0])
+        try { return Do(words[0], rest); }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+        {
+            return "wrong command: " + line.Trim() + " (" + e.Message + ")";
+        }
+    }
+
+    static string Do(string command, string rest)
+    {
+        switch (command)
         {
             case "wait":
                 EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture));
@@ -44,32 +53,43 @@ public static class Host
             case "quit":
                 EngineHost.Quit();
                 return "quit";
+            case "battery":
+                EngineHost.BatteryLevel = float.Parse(rest, CultureInfo.InvariantCulture);
+                return "battery at " + rest;
+            case "clock":
+                EngineHost.ClockShift += TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture));
+                return "the clock moved " + rest + " s";
             default:
-                return "unknown command: " + words[0];
+                return "unknown command: " + command;
         }
     }
 
     static MonoBehaviour[] Find(string typeName, bool onScreen) =>
         EngineHost.Behaviours.Where(b => b.GetType().Name == typeName && (!onScreen || b.isActiveAndEnabled)).ToArray();
 
+    /// <summary>"Name/Type.Member" or "Type.Member": the object's name, if given, and the rest.</summary>
+    static (string objName, string rest) Split(string target) =>
+        (target.Contains('/') ? target.Substring(0, target.LastIndexOf('/')) : null, target.Substring(target.LastIndexOf('/') + 1));
+
     /// <summary>Presses the on-screen button that calls Method(arg) on the component, then makes the call.</summary>
     static string Tap(string rest)
     {
         string[] parts = rest.Split(' ', 2);
         string target = parts[0], arg = parts.Length > 1 ? parts[1].Trim() : null;
-        string objName = target.Contains('/') ? target.Substring(0, target.LastIndexOf('/')) : null;
-        string[] typeAndMethod = target.Substring(target.LastIndexOf('/') + 1).Split('.');
+        (string objName, string typeAndMember) = Split(target);
+        string[] typeAndMethod = typeAndMember.Split('.');
         MonoBehaviour comp = Find(typeAndMethod[0], true).FirstOrDefault(b => objName == null || b.name == objName);
         if (comp == null) return "refused: " + typeAndMethod[0] + " is not on screen";
         string method = typeAndMethod[1];
 
-        var buttons = Scenes.Buttons.Where(b => b.target == comp && b.method == method
+        var buttons = EngineHost.Behaviours.OfType<OnClick>().Where(b => b.target == comp && b.method == method
             && (b.arg == null || string.Equals(b.arg, arg, StringComparison.OrdinalIgnoreCase))).ToList();
         GameObject button = null;
         if (buttons.Count > 0)
         {
-            button = buttons.Select(b => b.button).FirstOrDefault(b => b.activeInHierarchy && b.GetComponent<Button>().interactable);
-            if (button == null) return "refused: the button for " + target + " is not on screen";
+            button = buttons.FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponent<Button>().interactable
+                && !b.covers.Any(c => c.activeInHierarchy))?.gameObject;
+            if (button == null) return "refused: the button for " + target + " is not on screen or is covered";
         }
 
         MethodInfo mi = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -86,6 +106,7 @@ public static class Host
         object[] args = arg == null ? null : new[] { Convert(arg, mi.GetParameters()[0].ParameterType) };
         try { mi.Invoke(comp, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return "tapped " + target + ", which threw " + e.InnerException.GetType().Name; }
+        EngineHost.Frame();   // the screen answers the touch before the next one
         return "tapped " + target + (arg == null ? string.Empty : " " + arg);
     }
 
@@ -101,6 +122,7 @@ public static class Host
         Type type = typeof(GameManager).Assembly.GetType(typeName);
         if (type == null || !Scenes.MenuButtons.TryGetValue(type, out Action press)) return "no menu button opens " + typeName;
         press();
+        EngineHost.Frame();
         return "opened " + typeName;
     }
 
@@ -123,12 +145,15 @@ public static class Host
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
-    /// <summary>The public fields of the component, as an inspector shows them.</summary>
-    static string Inspect(string typeName)
+    /// <summary>The public fields of the component ("Type" or "Name/Type"), as an inspector shows them.</summary>
+    static string Inspect(string target)
     {
-        MonoBehaviour comp = Find(typeName, true).FirstOrDefault() ?? Find(typeName, false).FirstOrDefault();
-        if (comp == null) return "no " + typeName + " in the scene";
-        var sb = new StringBuilder(typeName + " on " + Path(comp.transform) + (comp.isActiveAndEnabled ? string.Empty : " (hidden)"));
+        (string objName, string typeName) = Split(target);
+        var found = EngineHost.Objects.SelectMany(g => g.GetComponents<Component>())
+            .Where(c => c.GetType().Name == typeName && (objName == null || c.name == objName)).ToList();
+        Component comp = found.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? found.FirstOrDefault();
+        if (comp == null) return "no " + target + " in the scene";
+        var sb = new StringBuilder(typeName + " on " + Path(comp.transform) + (comp.gameObject.activeInHierarchy ? string.Empty : " (hidden)"));
         foreach (FieldInfo f in comp.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             sb.Append("\n  " + f.Name + " = " + Value(f.GetValue(comp)));
         return sb.ToString();

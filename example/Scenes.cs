@@ -17,9 +17,6 @@ public static class Scenes
     /// <summary>The menu buttons that show each panel, for the start's "open" command.</summary>
     public static readonly Dictionary<Type, Action> MenuButtons = new Dictionary<Type, Action>();
 
-    /// <summary>On-screen buttons: the object pressed, and the component, method and argument its click calls.</summary>
-    public static readonly List<(GameObject button, Component target, string method, string arg)> Buttons = new List<(GameObject, Component, string, string)>();
-
     static readonly Assembly game = typeof(GameManager).Assembly;
 
     /// <summary>A fresh launch: the game's statics as at process start, then the first scene.</summary>
@@ -112,8 +109,13 @@ public static class Scenes
     {
         T panel = Add<T>(typeof(T).Name, canvas, false);
         Label(panel.transform, "title", title);
-        MenuButtons[typeof(T)] = () => panel.gameObject.SetActive(true);
         return Fill(panel, sizes);
+    }
+
+    static T Menu<T>(T panel) where T : Component
+    {
+        MenuButtons[typeof(T)] = () => panel.gameObject.SetActive(true);
+        return panel;
     }
 
     static Text Label(Transform parent, string name, string id)
@@ -123,10 +125,12 @@ public static class Scenes
         return text;
     }
 
-    static void Button(GameObject button, Component target, string method, string arg = null)
+    /// <summary>A button whose click calls target.method(arg), under the images laid over it that take the touch while shown.</summary>
+    static void Button(GameObject button, Component target, string method, string arg = null, params GameObject[] covers)
     {
         if (button.GetComponent<Button>() == null) button.AddComponent<Button>();
-        Buttons.Add((button, target, method, arg));
+        OnClick click = button.AddComponent<OnClick>();
+        (click.target, click.method, click.arg, click.covers) = (target, method, arg, covers);
     }
 
     /// <summary>A weapon whose swing sweeps a circle of the given reach around its holder.</summary>
@@ -146,7 +150,6 @@ public static class Scenes
     {
         ProjectSettings();
         MenuButtons.Clear();
-        Buttons.Clear();
         Add<LoadSceneNormal>("Loader", null).SceneName = Intro;
     }
 
@@ -376,8 +379,14 @@ public static class Scenes
         Button(openUpgrade, ui, "OpenUpgrade");
         MenuButtons[typeof(UpgradeMenu)] = () => { if (!ui.isUpgradeOpen) ui.OpenUpgrade(); };
 
-        Popup_Store store = Panel<Popup_Store>(canvas, "ui_store", ("Taps", 3), ("GemToCoinLabel", 3), ("upfx1", 3), ("upfx2", 3), ("buffLock", 3), ("buffTime", 3), ("buffLock2", 3), ("buffTime2", 3));
+        Popup_Store store = Menu(Panel<Popup_Store>(canvas, "ui_store", ("Taps", 3), ("GemToCoinLabel", 3), ("upfx1", 3), ("upfx2", 3), ("buffLock", 3), ("buffTime", 3), ("buffLock2", 3), ("buffTime2", 3)));
         ui.StorePanel = store.gameObject;
+        string[] buffs = { "BuyBuffSpeed", "BuyBuffAtk", "BuyBuffCoin" };   // as Buff_type
+        for (int i = 0; i < 3; i++)
+        {
+            Button(Obj(buffs[i], store.transform), store, buffs[i], "False", store.buffLock[i]);
+            Button(Obj(buffs[i] + "Video", store.transform), store, buffs[i], "True", store.buffLock2[i]);
+        }
 
         Popup_Costume costume = Add<Popup_Costume>("Popup_Costume", canvas, false);
         MenuButtons[typeof(Popup_Costume)] = () => costume.gameObject.SetActive(true);
@@ -386,11 +395,15 @@ public static class Scenes
         for (int i = 0; i < 2; i++)
         {
             GameObject cell = Obj("CostumeCell", null, false);
-            Fill(cell.AddComponent<CostumeCell>(), ("Stars", 5));
+            CostumeCell costumeCell = Fill(cell.AddComponent<CostumeCell>(), ("Stars", 5));
+            Button(costumeCell.EqButton, costumeCell, "Eq");
+            Button(costumeCell.unButton, costumeCell, "UnEq");
             typeof(Popup_Costume).GetField("cellpool" + (i + 1)).SetValue(costume, Pool("cellpool" + (i + 1), costume.Taps[i].transform, cell));
         }
         costume.cellpool3 = Pool("cellpool3", costume.transform, Obj("CostumeCell", null, false));
         Fill(costume, ("p_Stars", 5));
+        Button(costume.btn_helmet, costume, "GotchaHelmet");
+        Button(costume.btn_tail, costume, "GotchaTail");
 
         Popup_Mastery mastery = Add<Popup_Mastery>("Popup_Mastery", canvas, false);
         MenuButtons[typeof(Popup_Mastery)] = () => mastery.gameObject.SetActive(true);
@@ -403,23 +416,37 @@ public static class Scenes
             Fill(mastery.MV[i], ("lv", 8), ("lvLock", 5), ("sel", 8), ("sel0", 8), ("icon", 8));
         }
         mastery.Taps = mastery.MV.Select(m => m.gameObject).ToArray();
+        for (int i = 0; i < 3; i++)
+            for (int n = 0; n < 8; n++) Button(Obj("Select" + n, mastery.Taps[i].transform), mastery, "Select" + i, n.ToString());
         Fill(mastery);
+        Button(mastery.UpgradeBtn, mastery, "Upgrade", null, mastery.Lock0, mastery.LockNoPoint);
+        Button(mastery.resetObj, mastery, "ResetMastery");
 
-        Popup_Ascend ascend = Panel<Popup_Ascend>(canvas, "ui_ascend", ("upFx", 4), ("currentUp", 4), ("currentCost", 4), ("catupLabel", 4));
-        Panel<Popup_Achieve>(canvas, "ui_achieve", ("Desces", 7), ("gages", 7), ("locks", 7), ("rewardLabel", 7), ("cells", 7));
-        Popup_Pet petPanel = Panel<Popup_Pet>(canvas, "ui_pet");
+        Popup_Ascend ascend = Menu(Panel<Popup_Ascend>(canvas, "ui_ascend", ("upFx", 4), ("currentUp", 4), ("currentCost", 4), ("catupLabel", 4)));
+        Popup_Achieve achieve = Menu(Panel<Popup_Achieve>(canvas, "ui_achieve", ("Desces", 7), ("gages", 7), ("locks", 7), ("rewardLabel", 7), ("cells", 7)));
+        for (int i = 0; i < 7; i++) Button(Obj("reward", achieve.cells[i].transform), achieve, "GetReward", i.ToString(), achieve.locks[i]);
+        Popup_Pet petPanel = Menu(Panel<Popup_Pet>(canvas, "ui_pet"));
         for (int i = 0; i < 10; i++)
         {
             PetCell cell = Add<PetCell>("PetCell" + i, petPanel.popup);
             cell.PetNum = i;
             Fill(cell);
+            Button(cell.buybtn, cell, "Buy");
+            Button(cell.eqbtn, cell, "Equip", "True");
+            Button(cell.uneqbtn, cell, "Equip", "False");
         }
         Popup_Reward reward = Panel<Popup_Reward>(canvas, "ui_reward", ("rewardtype", 3));
         ui.Panel_Reward = reward.gameObject;
         ui.PR = reward;
-        ui.DailyReward = Panel<Popup_daily>(canvas, "ui_daily", ("donelist", 10)).gameObject;
-        ui.rereObj = Panel<Popup_Reconnect>(canvas, "ui_reconnect").gameObject;
-        Popup_Setting setting = Panel<Popup_Setting>(canvas, "ui_setting");
+        Popup_daily daily = Panel<Popup_daily>(canvas, "ui_daily", ("donelist", 10));
+        ui.DailyReward = daily.gameObject;
+        Button(daily.btn, daily, "GetReward");
+        Popup_Reconnect reconnect = Panel<Popup_Reconnect>(canvas, "ui_reconnect");
+        ui.rereObj = reconnect.gameObject;
+        Button(reconnect.btn, reconnect, "GetReward");
+        Popup_Setting setting = Menu(Panel<Popup_Setting>(canvas, "ui_setting"));
+        Button(setting.cloudsavebtn, setting, "AskSave");
+        Button(setting.cloudloadbtn, setting, "Load");
         Add<Review>("Review", setting.transform);
         Add<OpenURL>("OpenURL", setting.transform).url = "https://example.com/";
         PanelDead dead = Panel<PanelDead>(canvas, "ui_dead");
@@ -444,7 +471,7 @@ public static class Scenes
             ("monHeadsBoss", 10), ("monBodysBoss", 10), ("monWeaponsBoss", 10));
         mc.NearEnemys = null;
         foreach (bool doubled in new[] { false, true })
-            Button(Obj("AscendButton" + doubled, ascend.Ascendpop.transform), mc, "AscendStart", doubled.ToString());
+            Button(Obj("AscendButton" + doubled, ascend.Ascendpop.transform), mc, "AscendStart", doubled.ToString(), ascend.lockpanel);
 
         GetCoin getCoin = Add<GetCoin>("GetCoin", null);
         getCoin.Target = (RectTransform)coinIcon.transform;
@@ -475,6 +502,14 @@ public static class Scenes
         Button(menu, ui, "AddTutoNum", "13");
         Fill(ui);
     }
+}
+
+/// <summary>What a click on the button calls, as its On Click list holds it; a copy of the button calls the copy of its target.</summary>
+public class OnClick : MonoBehaviour
+{
+    public Component target;
+    public string method, arg;
+    public GameObject[] covers;
 }
 
 /// <summary>

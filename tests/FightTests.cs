@@ -70,6 +70,8 @@ public class FightTests
         Launch();
         SkipTutorial();
         Until(() => !MC.isLifting);
+        Assert.StartsWith("no menu button", Do("open PanelDead"));
+        Assert.False(MC.DeadPanel.activeSelf);
         MC.remainEnemyN = 12;
         GM.AddHp(-GM.Armor * 2);
         Assert.True(MC.isDead);

@@ -22,6 +22,10 @@ public class MetaTests
         Popup_Ascend pop = Find<Popup_Ascend>();
         Assert.Equal(("20F", "200", "820"), (pop.CurrentF.text, pop.currentReward.text, pop.NextReward.text));
         Assert.StartsWith("30F", pop.NextF.text);
+        MC.isWait = true;
+        Assert.StartsWith("refused", Do("wait 0.1", "tap MyCharacter.AscendStart false").Split('\n')[1]);
+        MC.isWait = false;
+        Do("wait 0.1");
         Assert.StartsWith("tapped", Do("tap MyCharacter.AscendStart false"));
         Until(() => EngineHost.ActiveScene == Scenes.Intro, 10);
         Until(() => EngineHost.ActiveScene == Scenes.Main, 10);
@@ -79,6 +83,8 @@ public class MetaTests
         Assert.False(pop.locks[2].activeSelf);
         Assert.True(pop.locks[3].activeSelf);
         Assert.Equal(string.Empty, pop.Desces[0].text);
+        Assert.All(Do("tap Popup_Achieve.GetReward 3", "tap Popup_Achieve.GetReward 0").Split('\n'), a => Assert.StartsWith("refused", a));
+        Assert.Equal((0, 0), ((int)GM.Gem, GM.AchieveLv[3]));
         Do("tap Popup_Achieve.GetReward 2", "wait 0.1");
         Assert.Equal((2, 1), ((int)GM.Gem, GM.AchieveLv[2]));
         Assert.EndsWith("Lv.2 ( 200/600 )", pop.Desces[2].text.Replace("\n", ""));
@@ -217,6 +223,8 @@ public class MetaTests
     {
         Launch();
         SkipTutorial();
+        Do("open Popup_Store");
+        Assert.All(Do("key Escpe", "wait x", "tap Popup_Store.GemtoCoin x").Split('\n'), a => Assert.StartsWith("wrong command", a));
         Do("key Escape");
         Assert.Contains("[popup] ", Host.Show());
         Assert.Contains("Game Over?", Host.Show());
@@ -249,6 +257,8 @@ public class MetaTests
     {
         Launch();
         foreach (Type panel in Scenes.MenuButtons.Keys.ToList()) Do("open " + panel.Name);
+        UIManager ui = Find<UIManager>();
+        foreach (GameObject panel in new[] { ui.DailyReward, ui.rereObj, ui.Panel_Reward, MC.DeadPanel }) panel.SetActive(true);   // the game's code opens these
         var labels = EngineHost.Behaviours.OfType<Localization>().Where(l => l.isActiveAndEnabled).ToList();
         Assert.True(labels.Count >= 10);
         foreach (Localization l in labels)
@@ -273,8 +283,7 @@ public class MetaTests
         GM.Floor = 6;
         GM.Save();
         GM.Floor = 8;
-        EngineHost.ClockShift = TimeSpan.FromSeconds(5);
-        Wait(2);
+        Do("clock 5", "wait 2");
         Assert.Contains("[popup] SYSTEM: Cheating Detected [Ok]", Host.Show());
         Do("answer Ok");
         Until(() => EngineHost.ActiveScene == Scenes.Intro, 1);
@@ -286,13 +295,12 @@ public class MetaTests
     public void Battery_GaugeShowsTheLevelGreenAboveTwentyPercent()
     {
         Launch();
-        Image gauge = Find<UIManager>().battery;
-        EngineHost.BatteryLevel = 0.5f;
-        Wait(0.1f);
-        Assert.Equal((0.5f, Color.green), (gauge.fillAmount, gauge.color));
-        EngineHost.BatteryLevel = 0.15f;
-        Wait(0.1f);
-        Assert.Equal((0.15f, Color.red), (gauge.fillAmount, gauge.color));
-        EngineHost.BatteryLevel = 1f;
+        string gauge = Do("battery 0.5", "wait 1", "inspect battery/Image");
+        Assert.Contains("fillAmount = 0.5\n", gauge);
+        Assert.Contains("color = " + Color.green, gauge);
+        gauge = Do("battery 0.15", "wait 1", "inspect battery/Image");
+        Assert.Contains("fillAmount = 0.15\n", gauge);
+        Assert.Contains("color = " + Color.red, gauge);
+        Do("battery 1");
     }
 }

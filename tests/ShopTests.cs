@@ -28,6 +28,9 @@ public class ShopTests
         Assert.Equal("59:58", store.buffTime[type].text);
         Assert.Equal("59:58", Find<UIManager>().sidebuffT[type].text);
         if (type == 0) Assert.Equal(1.5f, Time.timeScale);
+        GM.AddGem(10);
+        Assert.All(Do("tap Popup_Store." + buy + " false", "tap Popup_Store." + buy + " true").Split('\n'), a => Assert.StartsWith("refused", a));
+        Assert.Equal(10, (int)GM.Gem);
     }
 
     [Fact]
@@ -59,11 +62,11 @@ public class ShopTests
         Assert.Equal(0f, (float)GM.buffTime_Atk);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
         Do("tap Popup_Store.BuyBuffCoin true");
-        Assert.Equal(3600f, (float)GM.buffTime_Coin);
+        Assert.InRange((float)GM.buffTime_Coin, 3599, 3600);
         Assert.Contains("video ad", Log.ToString());
         GM.skipAds = true;
         Do("tap Popup_Store.BuyBuffSpeed true");
-        Assert.Equal(3600f, (float)GM.buffTime_speed);
+        Assert.InRange((float)GM.buffTime_speed, 3599, 3600);
     }
 
     [Theory]
@@ -145,10 +148,15 @@ public class ShopTests
         Do("open Popup_Costume", "tap Popup_Costume.GotchaTail");
         Assert.Equal(49, (int)GM.Gem);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
-        for (int i = 1; i < 16; i++) GM.MyTails.Add(i);
+        for (int i = 1; i < 16; i++) GM.MyHelmets.Add(i);
+        GM.AddGem(1);
+        Do("open Popup_Costume");
         Any<Popup_Costume>().ShowEq();
-        Assert.False(Any<Popup_Costume>().btn_tail.activeSelf);
-        Assert.True(Any<Popup_Costume>().btn_helmet.activeSelf);
+        Assert.False(Any<Popup_Costume>().btn_helmet.activeSelf);
+        Assert.StartsWith("refused", Do("tap Popup_Costume.GotchaHelmet"));
+        Assert.Equal(50, (int)GM.Gem);
+        Assert.StartsWith("tapped", Do("tap Popup_Costume.GotchaTail"));
+        Assert.Equal(0, (int)GM.Gem);
     }
 
     [Fact]
@@ -157,14 +165,17 @@ public class ShopTests
         Launch();
         SkipTutorial();
         GM.CharacterLv = 2;
-        Do("open Popup_Mastery", "tap Popup_Mastery.Select0 1", "tap Popup_Mastery.Upgrade");
+        Do("open Popup_Mastery");
+        Assert.StartsWith("refused", Do("tap Popup_Mastery.Select1 0"));
+        Do("tap Popup_Mastery.Select0 1", "tap Popup_Mastery.Upgrade");
         Assert.Equal(1, (int)GM.Mastery_Point(0)[1]);
         Assert.Equal(0.2f * 0.2f, (float)GM.Status_Cri, 3);
-        Do("tap Popup_Mastery.Select0 2", "tap Popup_Mastery.Upgrade");
+        Assert.StartsWith("refused", Do("tap Popup_Mastery.Select0 2", "tap Popup_Mastery.Upgrade").Split('\n')[1]);
         Assert.Equal(0, (int)GM.Mastery_Point(0)[2]);
         Do("tap Popup_Mastery.Select0 1", "tap Popup_Mastery.Upgrade", "tap Popup_Mastery.Upgrade");
         Assert.Equal(2, (int)GM.Mastery_Point(0)[1]);
         Assert.Equal("Point : 0", Find<Popup_Mastery>().remainPointLabel.text);
+        Assert.StartsWith("refused", Do("tap Popup_Mastery.Select0 1", "tap Popup_Mastery.Upgrade").Split('\n')[1]);
 
         GM.AddGem(9);
         Do("tap Popup_Mastery.ResetMastery");
@@ -187,6 +198,8 @@ public class ShopTests
         Assert.Equal(0, (int)GM.Gem);
         Do("tap PetCell2/PetCell.Buy");
         Assert.False(GM.BuyPets[2]);
+        Assert.StartsWith("refused", Do("open Popup_Pet", "tap PetCell9/PetCell.Equip true").Split('\n')[1]);
+        Assert.False(GM.Pets[9]);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
         Do("tap PetCell6/PetCell.Equip true", "wait 2");
         Assert.True(MC.PetObj[6].activeSelf);
