@@ -106,7 +106,6 @@ public static class Host
         object[] args = arg == null ? null : new[] { Convert(arg, mi.GetParameters()[0].ParameterType) };
         try { mi.Invoke(comp, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return "tapped " + target + ", which threw " + e.InnerException.GetType().Name; }
-        EngineHost.Frame();   // the screen answers the touch before the next one
         return "tapped " + target + (arg == null ? string.Empty : " " + arg);
     }
 

@@ -62,11 +62,11 @@ public class ShopTests
         Assert.Equal(0f, (float)GM.buffTime_Atk);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
         Do("tap Popup_Store.BuyBuffCoin true");
-        Assert.InRange((float)GM.buffTime_Coin, 3599, 3600);
+        Assert.Equal(3600f, (float)GM.buffTime_Coin);
         Assert.Contains("video ad", Log.ToString());
         GM.skipAds = true;
         Do("tap Popup_Store.BuyBuffSpeed true");
-        Assert.InRange((float)GM.buffTime_speed, 3599, 3600);
+        Assert.Equal(3600f, (float)GM.buffTime_speed);
     }
 
     [Theory]
