@@ -64,21 +64,22 @@ public static class Host
         }
     }
 
-    static MonoBehaviour[] Find(string typeName, bool onScreen) =>
-        EngineHost.Behaviours.Where(b => b.GetType().Name == typeName && (!onScreen || b.isActiveAndEnabled)).ToArray();
-
-    /// <summary>"Name/Type.Member" or "Type.Member": the object's name, if given, and the rest.</summary>
-    static (string objName, string rest) Split(string target) =>
-        (target.Contains('/') ? target.Substring(0, target.LastIndexOf('/')) : null, target.Substring(target.LastIndexOf('/') + 1));
+    /// <summary>The components that "Type" or "Name/Type" names, Name being their object's name.</summary>
+    static Component[] Find(string target)
+    {
+        int slash = target.LastIndexOf('/');
+        string objName = slash < 0 ? null : target.Substring(0, slash), typeName = target.Substring(slash + 1);
+        return EngineHost.Objects.SelectMany(g => g.GetComponents<Component>())
+            .Where(c => c.GetType().Name == typeName && (objName == null || c.name == objName)).ToArray();
+    }
 
     /// <summary>Presses the on-screen button that calls Method(arg) on the component, then makes the call.</summary>
     static string Tap(string rest)
     {
         string[] parts = rest.Split(' ', 2);
         string target = parts[0], arg = parts.Length > 1 ? parts[1].Trim() : null;
-        (string objName, string typeAndMember) = Split(target);
-        string[] typeAndMethod = typeAndMember.Split('.');
-        MonoBehaviour comp = Find(typeAndMethod[0], true).FirstOrDefault(b => objName == null || b.name == objName);
+        string[] typeAndMethod = target.Split('.');
+        MonoBehaviour comp = Find(typeAndMethod[0]).OfType<MonoBehaviour>().FirstOrDefault(b => b.isActiveAndEnabled);
         if (comp == null) return "refused: " + typeAndMethod[0] + " is not on screen";
         string method = typeAndMethod[1];
 
@@ -147,12 +148,10 @@ public static class Host
     /// <summary>The public fields of the component ("Type" or "Name/Type"), as an inspector shows them.</summary>
     static string Inspect(string target)
     {
-        (string objName, string typeName) = Split(target);
-        var found = EngineHost.Objects.SelectMany(g => g.GetComponents<Component>())
-            .Where(c => c.GetType().Name == typeName && (objName == null || c.name == objName)).ToList();
+        Component[] found = Find(target);
         Component comp = found.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? found.FirstOrDefault();
         if (comp == null) return "no " + target + " in the scene";
-        var sb = new StringBuilder(typeName + " on " + Path(comp.transform) + (comp.gameObject.activeInHierarchy ? string.Empty : " (hidden)"));
+        var sb = new StringBuilder(comp.GetType().Name + " on " + Path(comp.transform) + (comp.gameObject.activeInHierarchy ? string.Empty : " (hidden)"));
         foreach (FieldInfo f in comp.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             sb.Append("\n  " + f.Name + " = " + Value(f.GetValue(comp)));
         return sb.ToString();

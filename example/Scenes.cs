@@ -388,8 +388,7 @@ public static class Scenes
             Button(Obj(buffs[i] + "Video", store.transform), store, buffs[i], "True", store.buffLock2[i]);
         }
 
-        Popup_Costume costume = Add<Popup_Costume>("Popup_Costume", canvas, false);
-        MenuButtons[typeof(Popup_Costume)] = () => costume.gameObject.SetActive(true);
+        Popup_Costume costume = Menu(Add<Popup_Costume>("Popup_Costume", canvas, false));
         Label(costume.transform, "title", "ui_costume");
         costume.Taps = new[] { Obj("Tap0", costume.transform), Obj("Tap1", costume.transform) };
         for (int i = 0; i < 2; i++)
@@ -405,8 +404,7 @@ public static class Scenes
         Button(costume.btn_helmet, costume, "GotchaHelmet");
         Button(costume.btn_tail, costume, "GotchaTail");
 
-        Popup_Mastery mastery = Add<Popup_Mastery>("Popup_Mastery", canvas, false);
-        MenuButtons[typeof(Popup_Mastery)] = () => mastery.gameObject.SetActive(true);
+        Popup_Mastery mastery = Menu(Add<Popup_Mastery>("Popup_Mastery", canvas, false));
         Label(mastery.transform, "title", "ui_mastery");
         mastery.MV = new Mastery_Value[3];
         for (int i = 0; i < 3; i++)

@@ -210,8 +210,6 @@ public class GameManager : MonoBehaviour
 
     private void Init()
     {
-        SetExp();
-        statusInit();
         ReBGM();
     }
 

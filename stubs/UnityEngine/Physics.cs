@@ -87,8 +87,10 @@ namespace UnityEngine
             touching.Clear();
         }
 
-        static List<Collider2D> Live() => Engine.objects.Where(g => !g.destroyed && g.activeInHierarchy)
-            .SelectMany(g => g.components).OfType<Collider2D>().Where(c => c.enabled && !c.destroyed).ToList();
+        static List<Collider2D> Live() => Engine.ActiveComponents(typeof(Collider2D)).Cast<Collider2D>().Where(c => c.enabled).ToList();
+
+        /// <summary>The colliders that OverlapBox and Raycast see.</summary>
+        static IEnumerable<Collider2D> Queried() => Live().Where(c => queriesHitTriggers || !c.isTrigger);
 
         static bool Overlap(Collider2D a, Collider2D b)
         {
@@ -96,11 +98,15 @@ namespace UnityEngine
             if (a.Radius > 0 || b.Radius > 0)
             {
                 Collider2D circle = a.Radius > 0 ? a : b, box = a.Radius > 0 ? b : a;
-                Vector2 c = circle.Center, bc = box.Center, h = box.HalfSize;
-                var nearest = new Vector2(Mathf.Clamp(c.x, bc.x - h.x, bc.x + h.x), Mathf.Clamp(c.y, bc.y - h.y, bc.y + h.y));
-                return Vector2.Distance(nearest, c) <= circle.Radius;
+                return CircleBox(circle.Center, circle.Radius, box.Center, box.HalfSize);
             }
             return BoxOverlap(a.Center, a.HalfSize, b.Center, b.HalfSize);
+        }
+
+        static bool CircleBox(Vector2 c, float radius, Vector2 bc, Vector2 h)
+        {
+            var nearest = new Vector2(Mathf.Clamp(c.x, bc.x - h.x, bc.x + h.x), Mathf.Clamp(c.y, bc.y - h.y, bc.y + h.y));
+            return Vector2.Distance(nearest, c) <= radius;
         }
 
         static bool BoxOverlap(Vector2 c1, Vector2 h1, Vector2 c2, Vector2 h2) =>
@@ -163,21 +169,14 @@ namespace UnityEngine
         }
 
         public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle) =>
-            Live().Where(c => queriesHitTriggers || !c.isTrigger).FirstOrDefault(c => c.Radius > 0
-                ? Overlap(c, point, size)
+            Queried().FirstOrDefault(c => c.Radius > 0
+                ? CircleBox(c.Center, c.Radius, point, size / 2)
                 : BoxOverlap(point, size / 2, c.Center, c.HalfSize));
-
-        static bool Overlap(Collider2D circle, Vector2 point, Vector2 size)
-        {
-            Vector2 c = circle.Center;
-            var nearest = new Vector2(Mathf.Clamp(c.x, point.x - size.x / 2, point.x + size.x / 2), Mathf.Clamp(c.y, point.y - size.y / 2, point.y + size.y / 2));
-            return Vector2.Distance(nearest, c) <= circle.Radius;
-        }
 
         /// <summary>Walks the ray in small steps and returns the first collider on a layer of the mask.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            List<Collider2D> cols = Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger)).ToList();
+            List<Collider2D> cols = Queried().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0).ToList();
             Vector2 dir = direction.normalized;
             for (float t = 0; t <= distance; t += 0.05f)
             {
