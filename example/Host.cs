@@ -30,7 +30,10 @@ public static class Host
             case "wait":
                 EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                 return "waited " + rest + " s";
-            case "tap": return Tap(rest);
+            case "tap":
+                string tapped = Tap(rest);
+                EngineHost.Frame();   // the touch is handled within a frame
+                return tapped;
             case "open": return Open(rest);
             case "show": return Show();
             case "inspect": return Inspect(rest);
@@ -79,18 +82,18 @@ public static class Host
         string[] parts = rest.Split(' ', 2);
         string target = parts[0], arg = parts.Length > 1 ? parts[1].Trim() : null;
         string[] typeAndMethod = target.Split('.');
+        if (typeAndMethod.Length != 2) throw new ArgumentException("tap takes [Name/]Type.Method");
         MonoBehaviour comp = Find(typeAndMethod[0]).OfType<MonoBehaviour>().FirstOrDefault(b => b.isActiveAndEnabled);
         if (comp == null) return "refused: " + typeAndMethod[0] + " is not on screen";
         string method = typeAndMethod[1];
 
-        var buttons = EngineHost.Behaviours.OfType<OnClick>().Where(b => b.target == comp && b.method == method
-            && (b.arg == null || string.Equals(b.arg, arg, StringComparison.OrdinalIgnoreCase))).ToList();
+        var buttons = EngineHost.Behaviours.OfType<OnClick>().Where(b => b.target == comp && b.method == method).ToList();
         GameObject button = null;
         if (buttons.Count > 0)
         {
-            button = buttons.FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponent<Button>().interactable
-                && !b.covers.Any(c => c.activeInHierarchy))?.gameObject;
-            if (button == null) return "refused: the button for " + target + " is not on screen or is covered";
+            button = buttons.FirstOrDefault(b => (b.arg == null || string.Equals(b.arg, arg, StringComparison.OrdinalIgnoreCase))
+                && b.gameObject.activeInHierarchy && b.GetComponent<Button>().interactable && !b.covers.Any(c => c.activeInHierarchy))?.gameObject;
+            if (button == null) return "refused: the button for " + target + (arg == null ? string.Empty : " " + arg) + " is not on screen or is covered";
         }
 
         MethodInfo mi = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)

@@ -386,6 +386,8 @@ public static class Scenes
         {
             Button(Obj(buffs[i], store.transform), store, buffs[i], "False", store.buffLock[i]);
             Button(Obj(buffs[i] + "Video", store.transform), store, buffs[i], "True", store.buffLock2[i]);
+            store.buffTime[i].transform.SetParent(store.buffLock[i].transform, false);
+            store.buffTime2[i].transform.SetParent(store.buffLock2[i].transform, false);
         }
 
         Popup_Costume costume = Menu(Add<Popup_Costume>("Popup_Costume", canvas, false));
@@ -419,6 +421,8 @@ public static class Scenes
         Fill(mastery);
         Button(mastery.UpgradeBtn, mastery, "Upgrade", null, mastery.Lock0, mastery.LockNoPoint);
         Button(mastery.resetObj, mastery, "ResetMastery");
+        mastery.locklv.transform.SetParent(mastery.Lock0.transform, false);
+        mastery.resetLabel.transform.SetParent(mastery.resetObj.transform, false);
 
         Popup_Ascend ascend = Menu(Panel<Popup_Ascend>(canvas, "ui_ascend", ("upFx", 4), ("currentUp", 4), ("currentCost", 4), ("catupLabel", 4)));
         Popup_Achieve achieve = Menu(Panel<Popup_Achieve>(canvas, "ui_achieve", ("Desces", 7), ("gages", 7), ("locks", 7), ("rewardLabel", 7), ("cells", 7)));

@@ -146,7 +146,7 @@ public class BattleTests
             Launch(seed: 0);
             Do("gui Money");
             for (int i = 0; i < 12; i++) Do("tap UpgradeMenu.UpgradeWeapon " + (i < 3 ? 0 : 1));
-            Do("wait 35", "tap SkillManager.UseSkill 1", "wait 47");
+            Do("wait 34.8", "tap SkillManager.UseSkill 1", "wait 47");
             Until(() => GM.Floor >= 4 || MC.isDead, 60);
         });
     }

@@ -137,6 +137,8 @@ public class FightTests
         Generator gr = Find<Generator>();
         Until(() => !MC.isLifting && gr.Enemys.Any(e => Vector2.Distance(e.transform.position, MC.transform.position) < 8));
         SkillManager sm = Find<SkillManager>();
+        Assert.StartsWith("refused", Do("tap SkillManager.UseSkill 2"));
+        Assert.StartsWith("wrong command", Do("tap SkillManager"));
         Do("tap SkillManager.UseSkill 1");
         Assert.Equal(1, (int)GM.SkillUseNum);
         Assert.Contains(Object.FindObjectsOfType<HUD>(), h => h.Type == HudType.SKL);

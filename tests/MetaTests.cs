@@ -89,6 +89,12 @@ public class MetaTests
         Assert.Equal((2, 1), ((int)GM.Gem, GM.AchieveLv[2]));
         Assert.EndsWith("Lv.2 ( 200/600 )", pop.Desces[2].text.Replace("\n", ""));
         Assert.True(pop.locks[2].activeSelf);
+        GM.KillBossNum = 30;
+        GM.AchieveLv[3] = 9;
+        string[] quick = Do("wait 0.1", "tap Popup_Achieve.GetReward 3", "tap Popup_Achieve.GetReward 3").Split('\n');
+        Assert.StartsWith("tapped", quick[1]);
+        Assert.StartsWith("refused", quick[2]);   // the lock drawn in the tap's frame
+        Assert.Equal((22, 10), ((int)GM.Gem, GM.AchieveLv[3]));
         NoErrors();
     }
 
@@ -289,6 +295,12 @@ public class MetaTests
         Until(() => EngineHost.ActiveScene == Scenes.Intro, 1);
         Until(() => EngineHost.ActiveScene == Scenes.Main, 10);
         Assert.Equal(6, GM.Floor);
+        GM.Floor = 8;
+        Do("clock 5", "wait 2", "answer Ok");   // the reloaded Intro's manager, not its destroyed copy, reloads again
+        Until(() => EngineHost.ActiveScene == Scenes.Intro, 1);
+        Until(() => EngineHost.ActiveScene == Scenes.Main, 10);
+        Assert.Equal(6, GM.Floor);
+        NoErrors();
     }
 
     [Fact]

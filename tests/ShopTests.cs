@@ -31,6 +31,9 @@ public class ShopTests
         GM.AddGem(10);
         Assert.All(Do("tap Popup_Store." + buy + " false", "tap Popup_Store." + buy + " true").Split('\n'), a => Assert.StartsWith("refused", a));
         Assert.Equal(10, (int)GM.Gem);
+        GM.buffTime_speed = GM.buffTime_Atk = GM.buffTime_Coin = 0.1f;
+        Wait(0.5f);
+        Assert.DoesNotContain("buffTime", Host.Show());
     }
 
     [Fact]
@@ -62,11 +65,11 @@ public class ShopTests
         Assert.Equal(0f, (float)GM.buffTime_Atk);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
         Do("tap Popup_Store.BuyBuffCoin true");
-        Assert.Equal(3600f, (float)GM.buffTime_Coin);
+        Assert.Equal(3600f, (float)GM.buffTime_Coin, 1);
         Assert.Contains("video ad", Log.ToString());
         GM.skipAds = true;
         Do("tap Popup_Store.BuyBuffSpeed true");
-        Assert.Equal(3600f, (float)GM.buffTime_speed);
+        Assert.Equal(3600f, (float)GM.buffTime_speed, 1);
     }
 
     [Theory]
@@ -136,6 +139,10 @@ public class ShopTests
         Do("tap CostumeCell.UnEq");
         Assert.Equal(0, (int)GM.Helmet);
         Assert.Equal(before.ToString(), GM.Damage.ToString());
+        GM.MyHelmets.Add(n == 1 ? 2 : 1);
+        pop.ShowEq();
+        Assert.StartsWith("tapped", Do("tap CostumeCell0/CostumeCell.Eq", "wait 1", "tap CostumeCell1/CostumeCell.Eq").Split('\n')[2]);
+        Assert.Equal(n == 1 ? 2 : 1, (int)GM.Helmet);
         NoErrors();
     }
 
@@ -184,6 +191,8 @@ public class ShopTests
         Do("tap Popup_Mastery.ResetMastery");
         Assert.Equal((0, 0), ((int)GM.Mastery_Point(0)[1], (int)GM.Gem));
         Assert.Equal(2, GM.RemainMasteryPoint());
+        Assert.DoesNotContain("locklv", Host.Show());   // the lock of Select0 2 and the reset button are hidden with their texts
+        Assert.DoesNotContain("resetLabel", Host.Show());
     }
 
     [Fact]

@@ -71,8 +71,8 @@ public class MNPopup
             shown.RemoveAt(i);
             Debug.Log("[popup] " + popup.Title + ": pressed [" + label + "]");
             Action action = popup.actions[index];
-            if (action != null) action();
-            if (popup.dismissed != null) popup.dismissed();
+            if (action != null) Engine.Safe(action);
+            if (popup.dismissed != null) Engine.Safe(popup.dismissed);
             return true;
         }
         return false;

@@ -275,10 +275,18 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Live() =>
             behaviours.ToList().Where(b => !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy);
 
+        static bool Doomed(MonoBehaviour mb)
+        {
+            for (Transform t = mb.transform; t != null; t = t.parent)
+                if (destroyQueue.Contains(t.gameObject)) return true;
+            return destroyQueue.Contains(mb);
+        }
+
         static void RunStarts()
         {
             foreach (MonoBehaviour mb in Live().Where(b => !b.started).ToList())
             {
+                if (Doomed(mb)) continue;   // destroyed before its first frame: no Start
                 mb.started = true;
                 Send(mb, "Start");
             }
