@@ -139,10 +139,11 @@ public class ShopTests
         Do("tap CostumeCell.UnEq");
         Assert.Equal(0, (int)GM.Helmet);
         Assert.Equal(before.ToString(), GM.Damage.ToString());
-        GM.MyHelmets.Add(n == 1 ? 2 : 1);
+        int second = n == 1 ? 2 : 1;
+        GM.MyHelmets.Add(second);
         pop.ShowEq();
         Assert.StartsWith("tapped", Do("tap CostumeCell0/CostumeCell.Eq", "wait 1", "tap CostumeCell1/CostumeCell.Eq").Split('\n')[2]);
-        Assert.Equal(n == 1 ? 2 : 1, (int)GM.Helmet);
+        Assert.Equal(second, (int)GM.Helmet);
         NoErrors();
     }
 
@@ -191,8 +192,9 @@ public class ShopTests
         Do("tap Popup_Mastery.ResetMastery");
         Assert.Equal((0, 0), ((int)GM.Mastery_Point(0)[1], (int)GM.Gem));
         Assert.Equal(2, GM.RemainMasteryPoint());
-        Assert.DoesNotContain("locklv", Host.Show());   // the lock of Select0 2 and the reset button are hidden with their texts
-        Assert.DoesNotContain("resetLabel", Host.Show());
+        string shown = Host.Show();   // the lock of Select0 2 and the reset button are hidden with their texts
+        Assert.DoesNotContain("locklv", shown);
+        Assert.DoesNotContain("resetLabel", shown);
     }
 
     [Fact]
