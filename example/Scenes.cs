@@ -125,6 +125,12 @@ public static class Scenes
         return text;
     }
 
+    /// <summary>Moves the texts and buttons of a part that the game shows or hides as a whole into that part.</summary>
+    static void Put(GameObject part, params GameObject[] children)
+    {
+        foreach (GameObject child in children) child.transform.SetParent(part.transform, false);
+    }
+
     /// <summary>A button whose click calls target.method(arg), under the images laid over it that take the touch while shown.</summary>
     static void Button(GameObject button, Component target, string method, string arg = null, params GameObject[] covers)
     {
@@ -384,11 +390,13 @@ public static class Scenes
         string[] buffs = { "BuyBuffSpeed", "BuyBuffAtk", "BuyBuffCoin" };   // as Buff_type
         for (int i = 0; i < 3; i++)
         {
-            Button(Obj(buffs[i], store.transform), store, buffs[i], "False", store.buffLock[i]);
-            Button(Obj(buffs[i] + "Video", store.transform), store, buffs[i], "True", store.buffLock2[i]);
-            store.buffTime[i].transform.SetParent(store.buffLock[i].transform, false);
-            store.buffTime2[i].transform.SetParent(store.buffLock2[i].transform, false);
+            Button(Obj(buffs[i], store.Taps[0].transform), store, buffs[i], "False", store.buffLock[i]);
+            Button(Obj(buffs[i] + "Video", store.Taps[0].transform), store, buffs[i], "True", store.buffLock2[i]);
+            Put(store.Taps[0], store.buffLock[i], store.buffLock2[i]);
+            Put(store.buffLock[i], store.buffTime[i].gameObject);
+            Put(store.buffLock2[i], store.buffTime2[i].gameObject);
         }
+        Put(store.Taps[1], store.GemToCoinLabel.Select(l => l.gameObject).Append(store.CanLabel.gameObject).ToArray());
 
         Popup_Costume costume = Menu(Add<Popup_Costume>("Popup_Costume", canvas, false));
         Label(costume.transform, "title", "ui_costume");
@@ -421,12 +429,16 @@ public static class Scenes
         Fill(mastery);
         Button(mastery.UpgradeBtn, mastery, "Upgrade", null, mastery.Lock0, mastery.LockNoPoint);
         Button(mastery.resetObj, mastery, "ResetMastery");
-        mastery.locklv.transform.SetParent(mastery.Lock0.transform, false);
-        mastery.resetLabel.transform.SetParent(mastery.resetObj.transform, false);
+        Put(mastery.Lock0, mastery.locklv.gameObject);
+        Put(mastery.resetObj, mastery.resetLabel.gameObject);
 
         Popup_Ascend ascend = Menu(Panel<Popup_Ascend>(canvas, "ui_ascend", ("upFx", 4), ("currentUp", 4), ("currentCost", 4), ("catupLabel", 4)));
         Popup_Achieve achieve = Menu(Panel<Popup_Achieve>(canvas, "ui_achieve", ("Desces", 7), ("gages", 7), ("locks", 7), ("rewardLabel", 7), ("cells", 7)));
-        for (int i = 0; i < 7; i++) Button(Obj("reward", achieve.cells[i].transform), achieve, "GetReward", i.ToString(), achieve.locks[i]);
+        for (int i = 0; i < 7; i++)
+        {
+            Button(Obj("reward", achieve.cells[i].transform), achieve, "GetReward", i.ToString(), achieve.locks[i]);
+            Put(achieve.cells[i], achieve.Desces[i].gameObject, achieve.gages[i].gameObject, achieve.locks[i], achieve.rewardLabel[i].gameObject);
+        }
         Popup_Pet petPanel = Menu(Panel<Popup_Pet>(canvas, "ui_pet"));
         for (int i = 0; i < 10; i++)
         {
@@ -440,6 +452,8 @@ public static class Scenes
         Popup_Reward reward = Panel<Popup_Reward>(canvas, "ui_reward", ("rewardtype", 3));
         ui.Panel_Reward = reward.gameObject;
         ui.PR = reward;
+        Put(reward.rewardtype[0], reward.coinLabel.gameObject);
+        Put(reward.rewardtype[2], reward.gemLabel.gameObject);
         Popup_daily daily = Panel<Popup_daily>(canvas, "ui_daily", ("donelist", 10));
         ui.DailyReward = daily.gameObject;
         Button(daily.btn, daily, "GetReward");

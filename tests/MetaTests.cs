@@ -95,6 +95,11 @@ public class MetaTests
         Assert.StartsWith("tapped", quick[1]);
         Assert.StartsWith("refused", quick[2]);   // the lock drawn in the tap's frame
         Assert.Equal((22, 10), ((int)GM.Gem, GM.AchieveLv[3]));
+        Do("wait 0.1");
+        string shown = Host.Show();
+        Assert.DoesNotContain("Desces3", shown);
+        Assert.DoesNotContain("rewardLabel3", shown);
+        Assert.Contains("cells4/rewardLabel4: 3", shown);
         NoErrors();
     }
 
@@ -143,7 +148,7 @@ public class MetaTests
         UIManager ui = Find<UIManager>();
         ui.gift1.SetActive(true);
         Do("tap UIManager.ShowRewardPanel true");
-        Assert.Equal("400", Find<Popup_Reward>().coinLabel.text);
+        Assert.Contains("rewardtype0/coinLabel: 400", Host.Show());
         Do("tap Popup_Reward.ShowVideo", "wait 2");
         Assert.Equal("400", GM.Coin.ToString());
         Assert.False(ui.gift1.activeSelf);
@@ -151,7 +156,9 @@ public class MetaTests
         Do("tap UIManager.ShowRewardPanel true", "tap Popup_Reward.Close", "wait 2");
         Assert.Equal("440", GM.Coin.ToString());
         ui.gift2.SetActive(true);
-        Do("tap UIManager.ShowRewardPanel false", "tap Popup_Reward.ShowVideo", "wait 2");
+        Do("tap UIManager.ShowRewardPanel false");
+        Assert.DoesNotContain("coinLabel", Host.Show());   // a gem gift or none
+        Do("tap Popup_Reward.ShowVideo", "wait 2");
         Assert.True(GM.Can == 1 || (GM.Gem >= 3 && GM.Gem <= 10));
     }
 

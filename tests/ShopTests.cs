@@ -64,7 +64,8 @@ public class ShopTests
         Assert.Equal(9, (int)GM.Gem);
         Assert.Equal(0f, (float)GM.buffTime_Atk);
         Assert.True(Find<Popup_Store>().Taps[2].activeSelf);
-        Do("tap Popup_Store.BuyBuffCoin true");
+        Assert.StartsWith("refused", Do("tap Popup_Store.BuyBuffCoin true"));   // the buffs are on tab 0
+        Do("tap Popup_Store.OpenTap 0", "tap Popup_Store.BuyBuffCoin true");
         Assert.Equal(3600f, (float)GM.buffTime_Coin, 1);
         Assert.Contains("video ad", Log.ToString());
         GM.skipAds = true;
@@ -80,6 +81,13 @@ public class ShopTests
     public void GemToCoin_PaysThreeFifteenOrSixtyTimesTheUpgradeCosts(int n, int gems, string coins, int left)
     {
         Shop(gems);
+        string tab0 = Host.Show();
+        Assert.DoesNotContain("GemToCoinLabel", tab0);
+        Assert.DoesNotContain("CanLabel", tab0);
+        Do("tap Popup_Store.OpenTap 1");
+        string prices = Host.Show();
+        Assert.Contains("Taps1/GemToCoinLabel" + n + ": " + new[] { "99", "495", "1.98K" }[n], prices);
+        Assert.Contains("Taps1/CanLabel: 0", prices);
         Do("tap Popup_Store.GemtoCoin " + n);
         Wait(0.1f);
         Assert.Equal((coins, left), (GM.Coin.ToString(), (int)GM.Gem));
