@@ -126,9 +126,9 @@ public static class Scenes
     }
 
     /// <summary>Moves the texts and buttons of a part that the game shows or hides as a whole into that part.</summary>
-    static void Put(GameObject part, params GameObject[] children)
+    static void Put(GameObject part, params Component[] children)
     {
-        foreach (GameObject child in children) child.transform.SetParent(part.transform, false);
+        foreach (Component child in children) child.transform.SetParent(part.transform, false);
     }
 
     /// <summary>A button whose click calls target.method(arg), under the images laid over it that take the touch while shown.</summary>
@@ -392,11 +392,12 @@ public static class Scenes
         {
             Button(Obj(buffs[i], store.Taps[0].transform), store, buffs[i], "False", store.buffLock[i]);
             Button(Obj(buffs[i] + "Video", store.Taps[0].transform), store, buffs[i], "True", store.buffLock2[i]);
-            Put(store.Taps[0], store.buffLock[i], store.buffLock2[i]);
-            Put(store.buffLock[i], store.buffTime[i].gameObject);
-            Put(store.buffLock2[i], store.buffTime2[i].gameObject);
+            Put(store.Taps[0], store.buffLock[i].transform, store.buffLock2[i].transform);
+            Put(store.buffLock[i], store.buffTime[i]);
+            Put(store.buffLock2[i], store.buffTime2[i]);
         }
-        Put(store.Taps[1], store.GemToCoinLabel.Select(l => l.gameObject).Append(store.CanLabel.gameObject).ToArray());
+        Put(store.Taps[1], store.GemToCoinLabel);
+        Put(store.Taps[1], store.CanLabel);
 
         Popup_Costume costume = Menu(Add<Popup_Costume>("Popup_Costume", canvas, false));
         Label(costume.transform, "title", "ui_costume");
@@ -429,15 +430,15 @@ public static class Scenes
         Fill(mastery);
         Button(mastery.UpgradeBtn, mastery, "Upgrade", null, mastery.Lock0, mastery.LockNoPoint);
         Button(mastery.resetObj, mastery, "ResetMastery");
-        Put(mastery.Lock0, mastery.locklv.gameObject);
-        Put(mastery.resetObj, mastery.resetLabel.gameObject);
+        Put(mastery.Lock0, mastery.locklv);
+        Put(mastery.resetObj, mastery.resetLabel);
 
         Popup_Ascend ascend = Menu(Panel<Popup_Ascend>(canvas, "ui_ascend", ("upFx", 4), ("currentUp", 4), ("currentCost", 4), ("catupLabel", 4)));
         Popup_Achieve achieve = Menu(Panel<Popup_Achieve>(canvas, "ui_achieve", ("Desces", 7), ("gages", 7), ("locks", 7), ("rewardLabel", 7), ("cells", 7)));
         for (int i = 0; i < 7; i++)
         {
             Button(Obj("reward", achieve.cells[i].transform), achieve, "GetReward", i.ToString(), achieve.locks[i]);
-            Put(achieve.cells[i], achieve.Desces[i].gameObject, achieve.gages[i].gameObject, achieve.locks[i], achieve.rewardLabel[i].gameObject);
+            Put(achieve.cells[i], achieve.Desces[i], achieve.gages[i], achieve.locks[i].transform, achieve.rewardLabel[i]);
         }
         Popup_Pet petPanel = Menu(Panel<Popup_Pet>(canvas, "ui_pet"));
         for (int i = 0; i < 10; i++)
@@ -452,8 +453,8 @@ public static class Scenes
         Popup_Reward reward = Panel<Popup_Reward>(canvas, "ui_reward", ("rewardtype", 3));
         ui.Panel_Reward = reward.gameObject;
         ui.PR = reward;
-        Put(reward.rewardtype[0], reward.coinLabel.gameObject);
-        Put(reward.rewardtype[2], reward.gemLabel.gameObject);
+        Put(reward.rewardtype[0], reward.coinLabel);
+        Put(reward.rewardtype[2], reward.gemLabel);
         Popup_daily daily = Panel<Popup_daily>(canvas, "ui_daily", ("donelist", 10));
         ui.DailyReward = daily.gameObject;
         Button(daily.btn, daily, "GetReward");
