@@ -308,6 +308,8 @@ public class Boss : MonoBehaviour {
                 {
                     HP = HPOrigin;
                 }
+                h = BigInteger.FloatDivde(HP, HPOrigin);
+                HpGage.DOScaleX(h, 0.0f);
                 break;
             case BossSkill.Stun:
                 MC.Stun();
@@ -381,6 +383,7 @@ public class Boss : MonoBehaviour {
         yield return new WaitForSeconds(2);
         isStun = false;
         StunObj.SetActive(false);
+        ToNormal();
     }
     void StopSkill()
     {
@@ -426,8 +429,8 @@ public class Boss : MonoBehaviour {
         getCoin.GenCoin(myT.position, UnityEngine.Random.Range(5, 10), coin * 5);
         getExp.GenExp(myT.position, UnityEngine.Random.Range (2, 5), GM.Floor * 5);
         GameObject go;
-        DeadFx.TryGetNextObject(myT.position, Quaternion.identity, out go);
-        go.SetActive(true);
+        if (DeadFx.TryGetNextObject(myT.position, Quaternion.identity, out go))
+            go.SetActive(true);
         gameObject.SetActive(false);
     }
     public float h;

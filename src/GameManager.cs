@@ -717,7 +717,7 @@ public class GameManager : MonoBehaviour
         {
             CurrentHP = Armor;
         }
-        else if (CurrentHP < 0)
+        else if (CurrentHP <= 0)
         {
             CurrentHP = 0;
             EventManager.TriggerEvent(MyEvent.Dead);
@@ -1076,7 +1076,7 @@ public class GameManager : MonoBehaviour
                 Data.BuyPets = new ObscuredBool[10];
             }
 
-            Debug.Log(Data.Mastery_Offense.Length);
+            Debug.Log(Data.Mastery_Offense?.Length);
             if (Data.Mastery_Offense == null)
             {
                 Data.Mastery_Offense = new ObscuredInt[8];

@@ -1,9 +1,9 @@
 /*
  * Spawns waves of pooled enemies, and a pooled boss, around one of the scene's MobGenPos points,
  * and records every spawned object in Enemys. Init must run once per floor: it refreshes the spawn
- * points, picks one that differs from the previous wave's, spawns the wave and then raises
- * ReTarget. Later BossGen and GenFamiliar calls reuse that chosen point. On the NextFloor event
- * all tracked enemies are switched off after half a second.
+ * points, picks one that differs from the previous wave's (a lone point is taken again), spawns
+ * the wave and then raises ReTarget. Later BossGen and GenFamiliar calls reuse that chosen
+ * point. On the NextFloor event all tracked enemies are switched off after half a second.
  */
 using System.Collections.Generic;
 using EZObjectPools;
@@ -67,13 +67,14 @@ public class Generator : MonoBehaviour
         GenPos = GameObject.FindGameObjectsWithTag("MobGenPos");
 
         // Re-rolls until the drawn point is not the previous wave's, so consecutive waves spawn in
-        // different places. The first call has no previous point and takes any.
+        // different places. The first call has no previous point and takes any; a lone point is
+        // taken again.
         if (lastPos != null)
         {
             do
             {
                 tempGenPos = GenPos[Random.Range(0, GenPos.Length)].transform;
-            } while (tempGenPos == lastPos);
+            } while (tempGenPos == lastPos && GenPos.Length > 1);
         }
         else
         {
@@ -122,7 +123,10 @@ public class Generator : MonoBehaviour
             for (int i = 0; i < genNum; i++)
             {
                 GameObject tempPrefab;
-                pool.TryGetNextObject(ranPos(tempGenPos.position, Range), Quaternion.identity, out tempPrefab);
+                if (!pool.TryGetNextObject(ranPos(tempGenPos.position, Range), Quaternion.identity, out tempPrefab))
+                {
+                    break;
+                }
                 tempPrefab.SetActive(true);
                 Enemys.Add(tempPrefab);
             }
@@ -140,7 +144,7 @@ public class Generator : MonoBehaviour
                 do
                 {
                     tempGenPos = GenPos[Random.Range(0, GenPos.Length)].transform;
-                } while (tempGenPos == lastPos);
+                } while (tempGenPos == lastPos && GenPos.Length > 1);
             }
             else
             {
@@ -154,21 +158,27 @@ public class Generator : MonoBehaviour
             tempGenPos = Enemys[0].transform;
         }
         GameObject tempPrefab;
-        BossPool.TryGetNextObject(ranPos(tempGenPos.position, 3f), Quaternion.identity, out tempPrefab);
+        if (!BossPool.TryGetNextObject(ranPos(tempGenPos.position, 3f), Quaternion.identity, out tempPrefab))
+        {
+            return;
+        }
         tempPrefab.SetActive(true);
         Enemys.Add(tempPrefab);
     }
 
     /// <summary>
     /// Uses the tempGenPos left by the last Init or BossGen and ignores the remainEnemyN cap, so N
-    /// enemies always spawn.
+    /// enemies spawn unless the pool runs out.
     /// </summary>
     public void GenFamiliar(int N)
     {
         for (int i = 0; i < N; i++)
         {
             GameObject tempPrefab;
-            pool.TryGetNextObject(ranPos(tempGenPos.position, Range), Quaternion.identity, out tempPrefab);
+            if (!pool.TryGetNextObject(ranPos(tempGenPos.position, Range), Quaternion.identity, out tempPrefab))
+            {
+                break;
+            }
             tempPrefab.SetActive(true);
             Enemys.Add(tempPrefab);
         }

@@ -436,6 +436,7 @@ public class Monster : MonoBehaviour
         yield return new WaitForSeconds(2);
         isStun = false;
         StunObj.SetActive(false);
+        ToNormal();
     }
     private void Dead()
     {
@@ -474,8 +475,8 @@ public class Monster : MonoBehaviour
         getExp.GenExp(myT.position, Random.Range(2, 5), new ScottGarland.BigInteger(GM.Floor));
 
         GameObject getObj;
-        DeadFx.TryGetNextObject(myT.position, Quaternion.identity, out getObj);
-        getObj.SetActive(true);
+        if (DeadFx.TryGetNextObject(myT.position, Quaternion.identity, out getObj))
+            getObj.SetActive(true);
         // Deactivating returns the object to its inactive state; reactivation runs OnEnable and
         // Init again.
         gameObject.SetActive(false);

@@ -240,6 +240,10 @@ public class Popup_Store : MonoBehaviour
 					upfx1[n].SetActive(true);
 					GM.AddCoin(gemCoin(3));
 				}
+				else
+				{
+					return;
+				}
 				break;
 
 			case 1:
@@ -251,6 +255,10 @@ public class Popup_Store : MonoBehaviour
 					upfx1[n].SetActive(true);
 					GM.AddCoin(gemCoin(15));
 				}
+				else
+				{
+					return;
+				}
 				break;
 			case 2:
 				if ((int)GM.Gem >= 100)
@@ -260,6 +268,10 @@ public class Popup_Store : MonoBehaviour
 					upfx1[n].SetActive(false);
 					upfx1[n].SetActive(true);
 					GM.AddCoin(gemCoin(60));
+				}
+				else
+				{
+					return;
 				}
 				break;
 

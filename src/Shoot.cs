@@ -84,5 +84,9 @@ public class Shoot : MonoBehaviour
 				isOK = false;
 			}
 		}
+		else
+		{
+			isOK = false;
+		}
 	}
 }

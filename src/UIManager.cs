@@ -513,6 +513,9 @@ public class UIManager : MonoBehaviour
         upgradeMenu.DOKill();
         upgradeMenu.DOLocalMoveY(0, a);
 
+        loadingCat.DOKill();
+        loadingCat.DOLocalMoveY(0, a);
+
         CamMom.DOKill();
         CamMom.DOLocalMoveY(0, a);
 

@@ -121,21 +121,31 @@ public class BattleTests
         Assert.True(GM.Coin > coins);
     }
 
-    [Fact]
-    public void FloorClear_SavesRidesUpAndSubmitsTheNewFloor()
+    [Fact(Timeout = 60000)]
+    public async System.Threading.Tasks.Task FloorClear_SavesRidesUpAndSubmitsTheNewFloor()
     {
-        Launch();
-        SkipTutorial();
-        Strong();
-        Until(() => GM.Floor == 2 && !MC.isLifting);
-        Assert.Equal(2, (int)GM.MaxFloor);
-        Assert.Contains("2F", Host.Show());
-        Assert.Equal(20, Object.FindObjectsOfType<Object_Item>().Length);
-        Assert.Contains("[leaderboard] floor: submitted 2", Log.ToString());
-        int kills = GM.KillMonNum;
-        Until(() => GM.KillMonNum > kills, 5);
-        Assert.Contains("\"Floor\"", PlayerPrefs.GetString("DataJson"));
-        NoErrors();
+        await System.Threading.Tasks.Task.Run(() =>
+        {
+            Launch();
+            SkipTutorial();
+            Strong();
+            Until(() => GM.Floor == 2 && !MC.isLifting);
+            Assert.Equal(2, (int)GM.MaxFloor);
+            Assert.Contains("2F", Host.Show());
+            Assert.Equal(20, Object.FindObjectsOfType<Object_Item>().Length);
+            Assert.Contains("[leaderboard] floor: submitted 2", Log.ToString());
+            int kills = GM.KillMonNum;
+            Until(() => GM.KillMonNum > kills, 5);
+            Assert.Contains("\"Floor\"", PlayerPrefs.GetString("DataJson"));
+
+            // a floor whose one spawn point the last wave used spawns there again
+            object last = typeof(Generator).GetField("lastPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Find<Generator>());
+            foreach (GameObject pos in GameObject.FindGameObjectsWithTag("MobGenPos")) pos.SetActive(pos.transform == last);
+            Until(() => GM.Floor == 3 && !MC.isLifting);
+            kills = GM.KillMonNum;
+            Until(() => GM.KillMonNum > kills, 5);
+            NoErrors();
+        });
     }
 
     [Fact(Timeout = 60000)]

@@ -102,6 +102,12 @@ public class ProgressTests
         Launch(DataDir);
         Assert.Equal("2234", GM.Coin.ToString());
         NoErrors();
+
+        // a save from before offense mastery loads with none spent
+        PlayerPrefs.SetString("DataJson", System.Text.RegularExpressions.Regex.Replace(PlayerPrefs.GetString("DataJson"), "\"Mastery_Offense\":\\[[^\\]]*\\],", ""));
+        Launch(DataDir);
+        Assert.Equal((7, 0), (GM.Floor, GM.Mastery_Point(0).Sum(p => (int)p)));
+        NoErrors();
     }
 
     [Fact]
