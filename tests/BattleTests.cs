@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ScottGarland;
 using UnityEngine;
 using UnityEngine.UI;
@@ -139,7 +140,7 @@ public class BattleTests
             Assert.Contains("\"Floor\"", PlayerPrefs.GetString("DataJson"));
 
             // a floor whose one spawn point the last wave used spawns there again
-            object last = typeof(Generator).GetField("lastPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Find<Generator>());
+            object last = typeof(Generator).GetField("lastPos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Find<Generator>());
             foreach (GameObject pos in GameObject.FindGameObjectsWithTag("MobGenPos")) pos.SetActive(pos.transform == last);
             Until(() => GM.Floor == 3 && !MC.isLifting);
             kills = GM.KillMonNum;
