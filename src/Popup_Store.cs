@@ -7,7 +7,7 @@ using SA.Analytics.Google;
 using ScottGarland;
 
 /// <summary>Speed, attack and coin, as GameManager.RemainBuffTime reads them.</summary>
-public enum Buff_type { 速度, 武器, 鎧 }
+public enum Buff_type { Speed, Atk, Coin }
 
 public class Popup_Store : MonoBehaviour
 {
@@ -180,43 +180,43 @@ public class Popup_Store : MonoBehaviour
 			//speed
 			if ((float)GM.buffTime_speed > 0)
 			{
-				buffLock[(int)Buff_type.速度].SetActive(true);
-				buffTime[(int)Buff_type.速度].text = GM.RemainBuffTime((int)Buff_type.速度);
-				buffLock2[(int)Buff_type.速度].SetActive(true);
-				buffTime2[(int)Buff_type.速度].text = GM.RemainBuffTime((int)Buff_type.速度);
+				buffLock[(int)Buff_type.Speed].SetActive(true);
+				buffTime[(int)Buff_type.Speed].text = GM.RemainBuffTime((int)Buff_type.Speed);
+				buffLock2[(int)Buff_type.Speed].SetActive(true);
+				buffTime2[(int)Buff_type.Speed].text = GM.RemainBuffTime((int)Buff_type.Speed);
 			}
 			else
 			{
-				buffLock[(int)Buff_type.速度].SetActive(false);
-				buffLock2[(int)Buff_type.速度].SetActive(false);
+				buffLock[(int)Buff_type.Speed].SetActive(false);
+				buffLock2[(int)Buff_type.Speed].SetActive(false);
 			}
 
 			//atk
 			if ((float)GM.buffTime_Atk > 0)
 			{
-				buffLock[(int)Buff_type.武器].SetActive(true);
-				buffTime[(int)Buff_type.武器].text = GM.RemainBuffTime((int)Buff_type.武器);
-				buffLock2[(int)Buff_type.武器].SetActive(true);
-				buffTime2[(int)Buff_type.武器].text = GM.RemainBuffTime((int)Buff_type.武器);
+				buffLock[(int)Buff_type.Atk].SetActive(true);
+				buffTime[(int)Buff_type.Atk].text = GM.RemainBuffTime((int)Buff_type.Atk);
+				buffLock2[(int)Buff_type.Atk].SetActive(true);
+				buffTime2[(int)Buff_type.Atk].text = GM.RemainBuffTime((int)Buff_type.Atk);
 			}
 			else
 			{
-				buffLock[(int)Buff_type.武器].SetActive(false);
-				buffLock2[(int)Buff_type.武器].SetActive(false);
+				buffLock[(int)Buff_type.Atk].SetActive(false);
+				buffLock2[(int)Buff_type.Atk].SetActive(false);
 			}
 
 			//coin
 			if ((float)GM.buffTime_Coin > 0)
 			{ 
-				buffLock[(int)Buff_type.鎧].SetActive(true);
-				buffTime[(int)Buff_type.鎧].text = GM.RemainBuffTime((int)Buff_type.鎧);
-				buffLock2[(int)Buff_type.鎧].SetActive(true);
-				buffTime2[(int)Buff_type.鎧].text = GM.RemainBuffTime((int)Buff_type.鎧);
+				buffLock[(int)Buff_type.Coin].SetActive(true);
+				buffTime[(int)Buff_type.Coin].text = GM.RemainBuffTime((int)Buff_type.Coin);
+				buffLock2[(int)Buff_type.Coin].SetActive(true);
+				buffTime2[(int)Buff_type.Coin].text = GM.RemainBuffTime((int)Buff_type.Coin);
 			}
 			else
 			{ 
-				buffLock[(int)Buff_type.鎧].SetActive(false);
-				buffLock2[(int)Buff_type.鎧].SetActive(false);
+				buffLock[(int)Buff_type.Coin].SetActive(false);
+				buffLock2[(int)Buff_type.Coin].SetActive(false);
 			}
 
 		}
