@@ -74,10 +74,10 @@ public class Boss : MonoBehaviour {
     }
     void Init()
     {
-        m_type = (int)GM.MapType;
-        img_Head.sprite = MC.monHeadsBoss[m_type];
-        img_Body.sprite = MC.monBodysBoss[m_type];
-        img_Weapon.sprite = MC.monWeaponsBoss[m_type];
+        mapType = (int)GM.MapType;
+        img_Head.sprite = MC.monHeadsBoss[mapType];
+        img_Body.sprite = MC.monBodysBoss[mapType];
+        img_Weapon.sprite = MC.monWeaponsBoss[mapType];
         isMelee = Random.value < 0.5f;
         gameObject.layer = 9;
         body.DOKill();
@@ -262,7 +262,7 @@ public class Boss : MonoBehaviour {
     {
         skillco = StartCoroutine(skill());
     }
-    int m_type;
+    int mapType;
     Coroutine skillco;
     IEnumerator skill()
     {
@@ -544,12 +544,12 @@ public class Boss : MonoBehaviour {
             }
         }
     }
-    void Move(Transform Tartget)
+    void Move(Transform target)
     {
         if (!isStun)
         {
-            Vector2 dir = Tartget.position - myT.position;
-            float dist = Vector2.Distance(Tartget.position, myT.position);
+            Vector2 dir = target.position - myT.position;
+            float dist = Vector2.Distance(target.position, myT.position);
             float speed = 7;
             if (dist < 3)
                 speed = 3;

@@ -15,7 +15,7 @@ public class CostumeCell : MonoBehaviour {
 	/// <summary>
 	/// The bonus text is indexed by grade, so with five entries grades must stay in 0–4.
 	/// </summary>
-	string[] p = new string[] { "+1%", "+3%", "+5%", "+7%", "+10%" };
+	string[] gradeBonus = new string[] { "+1%", "+3%", "+5%", "+7%", "+10%" };
 	public GameObject unButton;
 	public GameObject EqButton;
 	public GameObject[] Stars;
@@ -46,7 +46,7 @@ public class CostumeCell : MonoBehaviour {
 				Stars [i].SetActive (true);
 			}
 			title.text = LocalizeManager.Instance.translate ("cat_head_" + (n - 1));
-			desc.text = LocalizeManager.Instance.translate ("atk") + p [GM.Grade_helmet [n]];
+			desc.text = LocalizeManager.Instance.translate ("atk") + gradeBonus [GM.Grade_helmet [n]];
 			break;
 		case 1:
 			Equip.sprite = MC.Eq_Tails [n];
@@ -55,7 +55,7 @@ public class CostumeCell : MonoBehaviour {
 				Stars [i].SetActive (true);
 			}
 			title.text = LocalizeManager.Instance.translate ("cat_tail_" + (n - 1));
-			desc.text = LocalizeManager.Instance.translate ("def") + p [GM.Grade_Tail [n]];
+			desc.text = LocalizeManager.Instance.translate ("def") + gradeBonus [GM.Grade_Tail [n]];
 			break;
 		}
 		if (result.Equals (n)) {

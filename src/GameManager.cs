@@ -58,7 +58,7 @@ public class GameManager : MonoBehaviour
 
     public ObscuredInt AscendNum;               //승천 횟수
     public ObscuredInt AscendMaxF;              //승천 이전 도달 최대 층
-    private float[] p = new float[] { 0.01f, 0.03f, 0.05f, 0.07f, 0.1f };
+    private float[] gradeBonus = new float[] { 0.01f, 0.03f, 0.05f, 0.07f, 0.1f };
 
     public ObscuredInt MaxFloor;                //최고 도달 층
 
@@ -252,7 +252,7 @@ public class GameManager : MonoBehaviour
     //------------마스터리 함수-----------------
     public int RemainMasteryPoint()
     {
-        int nowchar = CharacterLv;
+        int remain = CharacterLv;
 
         int[] use = new int[3];
 
@@ -263,14 +263,14 @@ public class GameManager : MonoBehaviour
             {
                 use[i] += Mastery_Point(i)[k];
             }
-            nowchar -= use[i];
+            remain -= use[i];
         }
-        if (nowchar < 0)
+        if (remain < 0)
         {
-            nowchar = 0;
+            remain = 0;
         }
 
-        return nowchar;
+        return remain;
     }
 
     public void ResetMastery()
@@ -369,14 +369,14 @@ public class GameManager : MonoBehaviour
     }
 
     //승천 시 층에 따른 생선 지급
-    public BigInteger AscendFish(bool isbonus, int l)
+    public BigInteger AscendFish(bool isbonus, int floor)
     {
-        if (l >= 20)
+        if (floor >= 20)
         {
-            BigInteger a = l - 19;
-            BigInteger b = l - 20;
+            BigInteger a = floor - 19;
+            BigInteger b = floor - 20;
             BigInteger result = (a * b) * 2 + (20 * a) + (180);
-            BigInteger bonus = (BigInteger)(int)((l - 20) * 0.1f);
+            BigInteger bonus = (BigInteger)(int)((floor - 20) * 0.1f);
             BigInteger mix = result + (bonus * 200);
 
             if (isbonus)
@@ -571,7 +571,7 @@ public class GameManager : MonoBehaviour
         BigInteger weapon = new BigInteger(Lv_Weapon);
 
         BigInteger result = (BigInteger)8 * weapon + BigInteger.Multiply(((weapon * weapon) - weapon), 0.05f);     //계산식 (기본공격력+막타수)
-        float plus = 1 + (0.1f * Ascend_Atk_Lv) + p[Grade_helmet[Helmet]];
+        float plus = 1 + (0.1f * Ascend_Atk_Lv) + gradeBonus[Grade_helmet[Helmet]];
         Damage = BigInteger.Multiply(result, plus);
         DamageCost = UpgradeCost(Lv_Weapon);
 
@@ -579,18 +579,18 @@ public class GameManager : MonoBehaviour
     //체력 계산식
     public void SetArmor()
     {
-        float persent = 1;
+        float hpRatio = 1;
         if (Armor != null)
         {
-            persent = BigInteger.FloatDivde(CurrentHP, Armor);
+            hpRatio = BigInteger.FloatDivde(CurrentHP, Armor);
         }
         BigInteger armor = new BigInteger(Lv_Armor);
 
         BigInteger result = armor * ((BigInteger)200 + BigInteger.Multiply((armor - 1), 0.5f));
-        float plus = 1 + (0.1f * Ascend_Armor_Lv) + p[Grade_Tail[Tail]];
+        float plus = 1 + (0.1f * Ascend_Armor_Lv) + gradeBonus[Grade_Tail[Tail]];
         Armor = BigInteger.Multiply(result, plus);
         ArmorCost = UpgradeCost(Lv_Armor);
-        CurrentHP = BigInteger.Multiply(Armor, persent);
+        CurrentHP = BigInteger.Multiply(Armor, hpRatio);
     }
     //강화단계에 따른 소모 비용
     public BigInteger UpgradeCost(int Lv)

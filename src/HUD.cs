@@ -31,7 +31,7 @@ public class HUD : MonoBehaviour
     private float moveT;
 
     private float delayT;
-    private float delayT2;
+    private float moveDelayT;
     
     private float size;
 
@@ -78,16 +78,16 @@ public class HUD : MonoBehaviour
         // Movement ends 0.1 s sooner than the fade and starts 0.1 s later. For COIN the fade runs
         // 0.3–1.3 s and the rise runs 0.4–1.3 s, so both finish together.
         moveT = fadeT - 0.1f;
-        delayT2 = delayT + 0.1f;
+        moveDelayT = delayT + 0.1f;
 
         if (delayT < 0)
         {
             delayT = 0;
         }
 
-        if (delayT2 < 0)
+        if (moveDelayT < 0)
         {
-            delayT2 = 0;
+            moveDelayT = 0;
         }
         Label.text = Value;
         // Killing earlier tweens first matters because pooled objects are reused mid-animation.
@@ -100,7 +100,7 @@ public class HUD : MonoBehaviour
         // From() makes the scale animate from size back to 1 with an InBack ease, so coin, crit
         // and heal labels start 1.3× larger.
         myT.DOScale(Vector3.one * size, 0.2f).From().SetEase(Ease.InBack);
-        myT.DOLocalMoveY(2f, moveT).SetDelay(delayT2).SetRelative();
+        myT.DOLocalMoveY(2f, moveT).SetDelay(moveDelayT).SetRelative();
 
     }
 }

@@ -23,21 +23,21 @@ public class LoadScene : MonoBehaviour
 
     IEnumerator Load()
     {
-        float tempvale = 0f;
+        float gageValue = 0f;
         // While allowSceneActivation is false, Unity's progress stops at 0.9, so this loop waits
         // for just below that value.
         while (async.progress < 0.89f)
         {
             // The bar gains at most 0.01 per frame and only while it is not ahead of the real
             // progress, so it never jumps.
-            if (async.progress >= tempvale)
+            if (async.progress >= gageValue)
             {
-                tempvale += 0.01f;
+                gageValue += 0.01f;
             }
             
             if (gage != null)
             {
-                gage.fillAmount = tempvale;
+                gage.fillAmount = gageValue;
             }
                 
             yield return null;
@@ -45,13 +45,13 @@ public class LoadScene : MonoBehaviour
 
         // Finishes the bar at 0.01 per frame, about 11 frames from 0.89, before allowing
         // activation.
-        while (tempvale < 1f)
+        while (gageValue < 1f)
         {
-            tempvale += 0.01f;
+            gageValue += 0.01f;
             
             if (gage != null)
             {
-                gage.fillAmount = tempvale;
+                gage.fillAmount = gageValue;
             }
                 
             yield return null;

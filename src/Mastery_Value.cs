@@ -44,21 +44,21 @@ public class Mastery_Value : MonoBehaviour {
 	}
 	public void init()
 	{
-		int value = (int)Type;
+		int category = (int)Type;
 		for(int i=0;i<skillName.Length;i++)
 		{
-			skillName[i] = LocalizeManager.Instance.translate("skillname"+value+"_"+i);
-			skillDesc[i] = LocalizeManager.Instance.translate("skilldesc"+value+"_"+i);
+			skillName[i] = LocalizeManager.Instance.translate("skillname"+category+"_"+i);
+			skillDesc[i] = LocalizeManager.Instance.translate("skilldesc"+category+"_"+i);
 
-			string Value = string.Empty;
-			if (GM.Mastery_Point(value)[i] < LvLimit[i]) {
+			string nextGain = string.Empty;
+			if (GM.Mastery_Point(category)[i] < LvLimit[i]) {
 				// Example: m_val 0.13 gives FloorToInt(2.6) = 2, shown as (+2).
-				Value = "<color=#00ff00ff>(+"+Mathf.FloorToInt(GM.m_val(value,i)*20f)+") </color>";
+				nextGain = "<color=#00ff00ff>(+"+Mathf.FloorToInt(GM.m_val(category,i)*20f)+") </color>";
 
 			}
-			string p = (int)(GM.m_value(value,i)*100f)+"%"+Value;
-			// Replaces every %% placeholder with p.
-			skillDesc[i] = skillDesc[i].Replace("%%",p);
+			string percent = (int)(GM.m_value(category,i)*100f)+"%"+nextGain;
+			// Replaces every %% placeholder with percent.
+			skillDesc[i] = skillDesc[i].Replace("%%",percent);
 		}
 	
 	}

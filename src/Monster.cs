@@ -83,7 +83,7 @@ public class Monster : MonoBehaviour
 
     private Vector3 oriPos;
     private GameManager GM;
-    private int m_type;
+    private int mapType;
     /// <summary>
     /// Scene lookups are cached once here and not repeated in Init, so the character, generator,
     /// HUD, coin, experience, shooter and "BoneGenerator" pool must exist before the first spawn.
@@ -120,16 +120,16 @@ public class Monster : MonoBehaviour
     /// </summary>
     private void Init()
     {
-        m_type = (int)GM.MapType;
+        mapType = (int)GM.MapType;
 
 
         // Sprite arrays are indexed by the current map type, so each array needs an entry for
         // every map type value.
-        img_Head.sprite = MC.monHeads[m_type];
-        img_Body.sprite = MC.monBodys[m_type];
-        img_Bow.sprite = MC.monBows[m_type];
-        img_Weapon.sprite = MC.monWeapons[m_type];
-        img_Arrow.sprite = MC.monArrows[m_type];
+        img_Head.sprite = MC.monHeads[mapType];
+        img_Body.sprite = MC.monBodys[mapType];
+        img_Bow.sprite = MC.monBows[mapType];
+        img_Weapon.sprite = MC.monWeapons[mapType];
+        img_Arrow.sprite = MC.monArrows[mapType];
 
 
         // Melee or ranged is rolled again on every spawn, 50/50.
@@ -256,12 +256,12 @@ public class Monster : MonoBehaviour
 
 
 
-                        float value0 = 0;
+                        float cri = 0;
                         if (GM.Pets[4])
                         {
-                            value0 = 0.03f;
+                            cri = 0.03f;
                         }
-                        bool isCri = Random.value < GM.Status_Cri + value0;
+                        bool isCri = Random.value < GM.Status_Cri + cri;
 
                         if (MC.isBuffAtk)
                         {
@@ -305,34 +305,34 @@ public class Monster : MonoBehaviour
                 }
                 // Pet and status rolls below apply to every non-skill hit, targeted or not. Each
                 // uses its own Random.value draw.
-                float value1 = 0;
+                float slow = 0;
                 if (GM.Pets[5])
                 {
-                    value1 = 0.05f;
+                    slow = 0.05f;
                 }
                 //슬로우
-                if (Random.value < value1)
+                if (Random.value < slow)
                 {
                     Slow();
                 }
-                float value2 = 0;
+                float stun = 0;
                 if (GM.Pets[3])
                 {
-                    value2 = 0.03f;
+                    stun = 0.03f;
                 }
                 //스턴
-                if (Random.value < value2 + GM.m_value(1, 2))
+                if (Random.value < stun + GM.m_value(1, 2))
                 {
                     Stun();
                 }
 
-                float value3 = 0;
+                float heal = 0;
                 if (GM.Pets[8])
                 {
-                    value3 = 0.1f;
+                    heal = 0.1f;
                 }
                 //회복
-                if (Random.value < value3 + GM.m_value(0, 2))
+                if (Random.value < heal + GM.m_value(0, 2))
                 {
                     // The heal uses the fully scaled damage, after crit and buffs.
                     MC.Heal(dmg);
@@ -595,13 +595,13 @@ public class Monster : MonoBehaviour
         }
 
     }
-    void Move(Transform Tartget)
+    void Move(Transform target)
     {
         if (!isStun)
         {
             LegAnim.SetBool("isMove", true);
-            Vector2 dir = Tartget.position - myT.position;
-            float distance = Vector2.Distance(Tartget.position, myT.position);
+            Vector2 dir = target.position - myT.position;
+            float distance = Vector2.Distance(target.position, myT.position);
             // Speed drops from 7 to 3 inside 3 units; for example at distance 2 the velocity is
             // the unit direction times 3.
             float speed = 7;

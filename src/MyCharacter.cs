@@ -605,31 +605,31 @@ public class MyCharacter : MonoBehaviour
             MsgTalk.text = string.Empty;
             MsgTalk.DOKill();
             MsgTalk.DOFade(1, 0);
-            string[] DmgText = null;
+            string[] messages = null;
 
 
             switch (type)
             {
                 case Msg.Dmg:
-                    DmgText = Msg_Dmg;
+                    messages = Msg_Dmg;
                     break;
                 case Msg.Atk:
-                    DmgText = Msg_Atk;
+                    messages = Msg_Atk;
                     break;
                 case Msg.Dead:
-                    DmgText = Msg_Dead;
+                    messages = Msg_Dead;
                     break;
                 case Msg.Win:
-                    DmgText = Msg_Win;
+                    messages = Msg_Win;
                     break;
                 case Msg.Start:
-                    DmgText = Msg_Start;
+                    messages = Msg_Start;
                     break;
 
 
             }
 
-            string temp = DmgText[UnityEngine.Random.Range(0, DmgText.Length)];
+            string temp = messages[UnityEngine.Random.Range(0, messages.Length)];
 
             MsgTalk.text = temp;
             if (MsgTalk.text != string.Empty)
@@ -1008,16 +1008,16 @@ public class MyCharacter : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        float muchM = 0;
+        float dodge = 0;
         if (GM.Pets[2])//보스 애완동물
         {
-            muchM = 0.03f;
+            dodge = 0.03f;
         }
         if (other.CompareTag("Weapon"))
         {
             if (other.transform.GetComponentInParent<Monster>() != null)
             {
-                if (UnityEngine.Random.value < muchM + GM.m_value(1, 0))//회피
+                if (UnityEngine.Random.value < dodge + GM.m_value(1, 0))//회피
                 {
                     other.transform.GetComponentInParent<Monster>().Miss();
                     return;
@@ -1037,7 +1037,7 @@ public class MyCharacter : MonoBehaviour
         {
             if (other.transform.GetComponentInParent<Boss>() != null)
             {
-                if (UnityEngine.Random.value < muchM + GM.m_value(1, 0))//회피
+                if (UnityEngine.Random.value < dodge + GM.m_value(1, 0))//회피
                 {
                     other.transform.GetComponentInParent<Boss>().Miss();
                     return;
@@ -1095,13 +1095,13 @@ public class MyCharacter : MonoBehaviour
 
     public void Skill_Grap()
     {
-        var a = GR.Enemys.ToArray();
+        var enemies = GR.Enemys.ToArray();
 
-        for (int i = 0; i < a.Length; i++)
+        for (int i = 0; i < enemies.Length; i++)
         {
-            if (Vector2.Distance(myT.position, a[i].transform.position) < 8f)
+            if (Vector2.Distance(myT.position, enemies[i].transform.position) < 8f)
             {
-                a[i].transform.DOMove(wp.position, 0.3f);
+                enemies[i].transform.DOMove(wp.position, 0.3f);
             }
         }
     }

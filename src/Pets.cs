@@ -55,8 +55,8 @@ public class Pets : MonoBehaviour
     private bool isdone;
     private float speed;
     private float ranX;
-    private Vector3 d = new Vector3(1f, 1f, 1f);
-    private Vector3 d2 = new Vector3(-1f, 1f, 1f);
+    private Vector3 leftVec = new Vector3(1f, 1f, 1f);
+    private Vector3 rightVec = new Vector3(-1f, 1f, 1f);
     private void FixedUpdate()
     {
         mctpos = MCT.position;
@@ -115,11 +115,11 @@ public class Pets : MonoBehaviour
 
             if (myT.position.x > MCT.position.x)
             {
-                body.localScale = d;
+                body.localScale = leftVec;
             }
             else
             {
-                body.localScale = d2;
+                body.localScale = rightVec;
             }
             mypos.z = mypos.y;
             myT.position = mypos;

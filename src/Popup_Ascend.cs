@@ -130,10 +130,10 @@ public class Popup_Ascend : MonoBehaviour
     }
 
 
-    ScottGarland.BigInteger hun = new ScottGarland.BigInteger(50);
+    ScottGarland.BigInteger costPerLevel = new ScottGarland.BigInteger(50);
     private ScottGarland.BigInteger Cost(int lv)
     {
-        ScottGarland.BigInteger result = (lv+1) *hun;
+        ScottGarland.BigInteger result = (lv+1) *costPerLevel;
         return result;
     }
 

@@ -28,7 +28,7 @@ public class Popup_Costume : MonoBehaviour
     public Image armor;
     public Image hood;
 
-    string[] p = {"+1%", "+3%", "+5%", "+7%", "+10%"};
+    string[] gradeBonus = {"+1%", "+3%", "+5%", "+7%", "+10%"};
     private UIManager UM;
     public GameObject pop;
     public Image p_head;
@@ -42,8 +42,8 @@ public class Popup_Costume : MonoBehaviour
 
     public int CurrentTap;
     private UnityAction costume;
-    List<GameObject> p1 = new List<GameObject>();
-    List<GameObject> p2 = new List<GameObject>();
+    List<GameObject> helmetCells = new List<GameObject>();
+    List<GameObject> tailCells = new List<GameObject>();
     private bool isdone;
 
     void Awake()
@@ -155,7 +155,7 @@ public class Popup_Costume : MonoBehaviour
                 p_h_obj.SetActive(true);
                 p_head.sprite = MC.Eq_Helmet[n];
                 p_title.text = LocalizeManager.Instance.translate("cat_head_" + (n - 1));
-                p_desc.text = LocalizeManager.Instance.translate("atk") + p[GM.Grade_helmet[n]];
+                p_desc.text = LocalizeManager.Instance.translate("atk") + gradeBonus[GM.Grade_helmet[n]];
                 break;
             case 1:
                 n = Result_tail();
@@ -176,7 +176,7 @@ public class Popup_Costume : MonoBehaviour
                 p_t_obj.SetActive(true);
                 p_tail.sprite = MC.Eq_Tails[n];
                 p_title.text = LocalizeManager.Instance.translate("cat_tail_" + (n - 1));
-                p_desc.text = LocalizeManager.Instance.translate("def") + p[GM.Grade_Tail[n]];
+                p_desc.text = LocalizeManager.Instance.translate("def") + gradeBonus[GM.Grade_Tail[n]];
                 break;
         }
 
@@ -192,26 +192,26 @@ public class Popup_Costume : MonoBehaviour
     private int Result_helmet()
     {
         float ran = UnityEngine.Random.value;
-        int temp = 0;
+        int pickedGrade = 0;
         if (ran < 0.4f)
         {
-            temp = 0;
+            pickedGrade = 0;
         }
         else if (ran < 0.7f)
         {
-            temp = 1;
+            pickedGrade = 1;
         }
         else if (ran < 0.9f)
         {
-            temp = 2;
+            pickedGrade = 2;
         }
         else if (ran < 0.98f)
         {
-            temp = 3;
+            pickedGrade = 3;
         }
         else
         {
-            temp = 4;
+            pickedGrade = 4;
         }
 
         int grade = 0;
@@ -220,7 +220,7 @@ public class Popup_Costume : MonoBehaviour
         {
             result = UnityEngine.Random.Range(1, GM.Grade_helmet.Length);
             grade = GM.Grade_helmet[result];
-        } while (grade != temp);
+        } while (grade != pickedGrade);
 
         return result;
     }
@@ -228,26 +228,26 @@ public class Popup_Costume : MonoBehaviour
     private int Result_tail()
     {
         float ran = UnityEngine.Random.value;
-        int temp = 0;
+        int pickedGrade = 0;
         if (ran < 0.4f)
         {
-            temp = 0;
+            pickedGrade = 0;
         }
         else if (ran < 0.7f)
         {
-            temp = 1;
+            pickedGrade = 1;
         }
         else if (ran < 0.9f)
         {
-            temp = 2;
+            pickedGrade = 2;
         }
         else if (ran < 0.98f)
         {
-            temp = 3;
+            pickedGrade = 3;
         }
         else
         {
-            temp = 4;
+            pickedGrade = 4;
         }
 
         int grade = 0;
@@ -256,7 +256,7 @@ public class Popup_Costume : MonoBehaviour
         {
             result = UnityEngine.Random.Range(1, GM.Grade_Tail.Length);
             grade = GM.Grade_Tail[result];
-        } while (grade != temp);
+        } while (grade != pickedGrade);
 
         return result;
     }
@@ -270,16 +270,16 @@ public class Popup_Costume : MonoBehaviour
 
     public void ShowEq()
     {
-        for (int i = 0; i < p1.Count; i++)
+        for (int i = 0; i < helmetCells.Count; i++)
         {
-            p1[i].SetActive(false);
+            helmetCells[i].SetActive(false);
         }
-        for (int i = 0; i < p2.Count; i++)
+        for (int i = 0; i < tailCells.Count; i++)
         {
-            p2[i].SetActive(false);
+            tailCells[i].SetActive(false);
         }
-        p1.Clear();
-        p2.Clear();
+        helmetCells.Clear();
+        tailCells.Clear();
 
 
         switch (CurrentTap)
@@ -293,7 +293,7 @@ public class Popup_Costume : MonoBehaviour
                     go.SetActive(true);
                     go.transform.SetSiblingIndex(1);
                     go.GetComponent<CostumeCell>().Init(0, GM.MyHelmets[i]);
-                    p1.Add(go);
+                    helmetCells.Add(go);
                 }
                 break;
             case 1:
@@ -305,7 +305,7 @@ public class Popup_Costume : MonoBehaviour
                     go.SetActive(true);
                     go.transform.SetSiblingIndex(1);
                     go.GetComponent<CostumeCell>().Init(1, GM.MyTails[i]);
-                    p2.Add(go);
+                    tailCells.Add(go);
                 }
                 break;
         }

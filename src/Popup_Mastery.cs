@@ -50,8 +50,8 @@ public class Popup_Mastery : MonoBehaviour
 
     int ResetPoint()
     {
-        int p = (int)GM.CharacterLv - GM.RemainMasteryPoint();
-        return p*5;
+        int usedPoints = (int)GM.CharacterLv - GM.RemainMasteryPoint();
+        return usedPoints*5;
     }
     void OnEnable()
     {

@@ -44,13 +44,13 @@ public class Popup_Reconnect : MonoBehaviour {
     public void Init()
     {
         var bonus = GM.m_value(2, 3);
-        float p = 0f;
+        float petBonus = 0f;
         if (GM.Pets[1])
         {
-            p = 0.03f;
+            petBonus = 0.03f;
         }
-        int r = (int)(GM.ReRewardT * (1 + bonus + p)*0.02f);
-        reward = GM.MonCoin * r;
+        int coinUnits = (int)(GM.ReRewardT * (1 + bonus + petBonus)*0.02f);
+        reward = GM.MonCoin * coinUnits;
         coinLabel.text = BigInteger.ChangeMoney(reward);
     }
 

@@ -10,7 +10,7 @@ public class Shoot : MonoBehaviour
 	public AudioSource audios;
 	public GameObject bullet;
 	public Monster MS;
-	Vector3 h = new Vector3(0, 0, 180);
+	Vector3 flip = new Vector3(0, 0, 180);
 	Coroutine co;
 	float sec;
 	EZObjectPools.EZObjectPool pool;
@@ -59,7 +59,7 @@ public class Shoot : MonoBehaviour
 		tmp.SetActive(true);
 		if (MS.isLeft)
 		{
-			tmp.transform.eulerAngles = myT.eulerAngles + h;
+			tmp.transform.eulerAngles = myT.eulerAngles + flip;
 		}
 		else
 		{

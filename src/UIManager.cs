@@ -100,7 +100,7 @@ public class UIManager : MonoBehaviour
 
 
     public Image battery;
-    float b;
+    float batteryLevel;
     bool b2;
 
     public Image BossGage;
@@ -117,9 +117,9 @@ public class UIManager : MonoBehaviour
     float tutoT;
 	void OnEnable()
 	{
-        float hh = (float)Screen.height / Screen.width;
+        float ratio = (float)Screen.height / Screen.width;
 
-        if (hh >= 2) 
+        if (ratio >= 2) 
         {
             canvasScale.matchWidthOrHeight = 0.4f;
         }
@@ -478,16 +478,16 @@ public class UIManager : MonoBehaviour
 
 	public void OpenUpgrade()
 	{
-        float a = 0.3f;
+        float duration = 0.3f;
 		if (isUpgradeOpen) {
             upgradeMenu.DOKill();
-            upgradeMenu.DOLocalMoveY(0, a);
+            upgradeMenu.DOLocalMoveY(0, duration);
 
             loadingCat.DOKill();
-            loadingCat.DOLocalMoveY(0, a);
+            loadingCat.DOLocalMoveY(0, duration);
 
             CamMom.DOKill();
-			CamMom.DOLocalMoveY (0, a);
+			CamMom.DOLocalMoveY (0, duration);
 
 			isUpgradeOpen = false;
 			backDown.SetActive (false);
@@ -495,13 +495,13 @@ public class UIManager : MonoBehaviour
 			backDown.SetActive (true);
 
             CamMom.DOKill();
-            CamMom.DOLocalMoveY(-2, a);
+            CamMom.DOLocalMoveY(-2, duration);
 
             upgradeMenu.DOKill();
-            upgradeMenu.DOLocalMoveY(350, a);
+            upgradeMenu.DOLocalMoveY(350, duration);
 
             loadingCat.DOKill();
-            loadingCat.DOLocalMoveY(250, a);
+            loadingCat.DOLocalMoveY(250, duration);
 
 			isUpgradeOpen = true;
 		}
@@ -509,15 +509,15 @@ public class UIManager : MonoBehaviour
 
 	public void CloseUpgrade()
 	{
-        float a = 0.3f;
+        float duration = 0.3f;
         upgradeMenu.DOKill();
-        upgradeMenu.DOLocalMoveY(0, a);
+        upgradeMenu.DOLocalMoveY(0, duration);
 
         loadingCat.DOKill();
-        loadingCat.DOLocalMoveY(0, a);
+        loadingCat.DOLocalMoveY(0, duration);
 
         CamMom.DOKill();
-        CamMom.DOLocalMoveY(0, a);
+        CamMom.DOLocalMoveY(0, duration);
 
         isUpgradeOpen = false;
         backDown.SetActive(false);
@@ -601,11 +601,11 @@ public class UIManager : MonoBehaviour
         return res;
     }
 
-    public void AddTutoNum(int CurrnetNum) 
+    public void AddTutoNum(int currentNum) 
     {
         if (!GM.TutoComplete)
         {
-            if (GM.Tutoprogress == CurrnetNum)
+            if (GM.Tutoprogress == currentNum)
             {
                 GM.Tutoprogress += 1;
             }
@@ -719,17 +719,17 @@ public class UIManager : MonoBehaviour
 
 		if (GM.Battle.Equals (BattleStatus.Boss)) 
 		{
-			Boss[] bosss = FindObjectsOfType<Boss> ();
+			Boss[] bosses = FindObjectsOfType<Boss> ();
 
 			bosshp = 0;
-            for (int i = 0; i < bosss.Length; i++)
+            for (int i = 0; i < bosses.Length; i++)
 			{
-				bosshp += bosss[i].h;
+				bosshp += bosses[i].h;
             }
 
-			if (bosss.Length > 0)
+			if (bosses.Length > 0)
 			{
-				h2 = (bosshp / bosss.Length);
+				h2 = (bosshp / bosses.Length);
                 BossGage.fillAmount = Mathf.Lerp(BossGage.fillAmount, h2, Time.deltaTime * 5);
 			}
 		}
@@ -790,9 +790,9 @@ public class UIManager : MonoBehaviour
             popup.Show();
         }
 
-        b = SystemInfo.batteryLevel;
-        battery.fillAmount = b;
-        if (b > 0.2f)
+        batteryLevel = SystemInfo.batteryLevel;
+        battery.fillAmount = batteryLevel;
+        if (batteryLevel > 0.2f)
             battery.color = Color.green;
         else
             battery.color = Color.red;
