@@ -236,14 +236,14 @@ public class Boss : MonoBehaviour {
             }
 
             HP -= dmg;
-            if (HP < (BigInteger)0)
+            if (HP < 0)
             {
                 HP = 0;
             }
             h = BigInteger.FloatDivde(HP , HPOrigin);
             HpGage.DOScaleX(h, 0.0f);
             ToWhite();
-            if (HP <= (BigInteger)0)
+            if (HP <= 0)
             {
                 Dead();
             }

@@ -79,8 +79,6 @@ public class CoinMove : MonoBehaviour
 	private float GetAngle(Vector3 vStart, Vector3 vEnd)
 	{
 		Vector2 v = (vEnd - vStart);
-		Vector3 targetPos = Vector3.zero;
-		targetPos.z = Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;
-		return targetPos.z;
+		return Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;
 	}
 }

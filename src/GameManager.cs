@@ -376,7 +376,7 @@ public class GameManager : MonoBehaviour
             BigInteger a = floor - 19;
             BigInteger b = floor - 20;
             BigInteger result = (a * b) * 2 + (20 * a) + (180);
-            BigInteger bonus = (BigInteger)(int)((floor - 20) * 0.1f);
+            BigInteger bonus = (int)((floor - 20) * 0.1f);
             BigInteger mix = result + (bonus * 200);
 
             if (isbonus)
@@ -474,9 +474,7 @@ public class GameManager : MonoBehaviour
     public float m_value(int type, int n)
     {
         float result = 0f;
-        float mtemp = 0f;
-
-        mtemp = m_val(type, n);
+        float mtemp = m_val(type, n);
 
         switch (type)
         {
@@ -535,7 +533,7 @@ public class GameManager : MonoBehaviour
             CharacterLv = 1;
         }
         int lv = CharacterLv;
-        CharacterExpToNext = BigInteger.Pow(2, (float)lv * 0.1f) + (10 * lv * lv);
+        CharacterExpToNext = BigInteger.Pow(2, lv * 0.1f) + (10 * lv * lv);
     }
     //경험치추가 함수
     public void AddExp(BigInteger exp)
@@ -550,8 +548,7 @@ public class GameManager : MonoBehaviour
             if (CharacterExpCurrent >= CharacterExpToNext)
             {
                 CharacterLv += 1;
-                BigInteger result = CharacterExpCurrent - CharacterExpToNext;      //넘치는거는 다음경험치에 추가시켜줘
-                CharacterExpCurrent = result;
+                CharacterExpCurrent -= CharacterExpToNext;      //넘치는거는 다음경험치에 추가시켜줘
                 SetExp();
 
                 Save();
@@ -570,7 +567,7 @@ public class GameManager : MonoBehaviour
     {
         BigInteger weapon = new BigInteger(Lv_Weapon);
 
-        BigInteger result = (BigInteger)8 * weapon + BigInteger.Multiply(((weapon * weapon) - weapon), 0.05f);     //계산식 (기본공격력+막타수)
+        BigInteger result = 8 * weapon + BigInteger.Multiply(((weapon * weapon) - weapon), 0.05f);     //계산식 (기본공격력+막타수)
         float plus = 1 + (0.1f * Ascend_Atk_Lv) + gradeBonus[Grade_helmet[Helmet]];
         Damage = BigInteger.Multiply(result, plus);
         DamageCost = UpgradeCost(Lv_Weapon);
@@ -586,7 +583,7 @@ public class GameManager : MonoBehaviour
         }
         BigInteger armor = new BigInteger(Lv_Armor);
 
-        BigInteger result = armor * ((BigInteger)200 + BigInteger.Multiply((armor - 1), 0.5f));
+        BigInteger result = armor * (200 + BigInteger.Multiply((armor - 1), 0.5f));
         float plus = 1 + (0.1f * Ascend_Armor_Lv) + gradeBonus[Grade_Tail[Tail]];
         Armor = BigInteger.Multiply(result, plus);
         ArmorCost = UpgradeCost(Lv_Armor);
@@ -601,7 +598,7 @@ public class GameManager : MonoBehaviour
     public void SetSkillDamage()
     {
         BigInteger skill = new BigInteger(Lv_Hood);
-        BigInteger SkillBase = (BigInteger)8 * skill + BigInteger.Multiply(skill * skill - skill, 0.05f);
+        BigInteger SkillBase = 8 * skill + BigInteger.Multiply(skill * skill - skill, 0.05f);
 
         SkillDamage = SkillBase + BigInteger.Multiply(SkillBase, 0.1f * Ascend_Skill_Lv);
         SkillDamageCost = UpgradeCost(Lv_Hood);
@@ -653,8 +650,7 @@ public class GameManager : MonoBehaviour
     //현재돈 반환
     public string CurrentMoney()
     {
-        string m = BigInteger.ChangeMoney(Coin);
-        return m;
+        return BigInteger.ChangeMoney(Coin);
     }
 
     //돈 충분한지 체크
@@ -673,8 +669,7 @@ public class GameManager : MonoBehaviour
 
     public string CurrentFish()
     {
-        string m = BigInteger.ChangeMoney(Fish);
-        return m;
+        return BigInteger.ChangeMoney(Fish);
     }
 
 
@@ -767,7 +762,7 @@ public class GameManager : MonoBehaviour
         BigInteger sechp = 5;
         MonHp = BigInteger.Multiply(mf, sechp);      //몬스터의 체력 계산 (층수*층수-층수+4)*5
         BigInteger mfl = new BigInteger(Floor);
-        MonAtk = mfl * (1 + BigInteger.Multiply((mfl - 1), (float)0.5));      //몬스터의 공격력 계산
+        MonAtk = mfl * (1 + BigInteger.Multiply((mfl - 1), 0.5f));      //몬스터의 공격력 계산
         BigInteger SG = mfl * 4 + (BigInteger.Divide(mfl, 5) * 20);
         float ENG = 0;
         if (Pets[0])
@@ -1273,9 +1268,9 @@ public class GameManager : MonoBehaviour
                 , false, false
                 , false, false
                 , false, false};
-            buffTime_speed = (float)0;
-            buffTime_Atk = (float)0;
-            buffTime_Coin = (float)0;
+            buffTime_speed = 0f;
+            buffTime_Atk = 0f;
+            buffTime_Coin = 0f;
             Battle = BattleStatus.Normal;
             MapType = 1;
             Floor = 1;
@@ -1333,9 +1328,9 @@ public class GameManager : MonoBehaviour
     {
         Pets = new ObscuredBool[10];
         BuyPets = new ObscuredBool[10];
-        buffTime_speed = (float)0;
-        buffTime_Atk = (float)0;
-        buffTime_Coin = (float)0;
+        buffTime_speed = 0f;
+        buffTime_Atk = 0f;
+        buffTime_Coin = 0f;
         Battle = BattleStatus.Normal;
         MapType = 1;
         Floor = 1;

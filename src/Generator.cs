@@ -154,7 +154,6 @@ public class Generator : MonoBehaviour
         }
         else
         {
-            tempGenPos = null;
             tempGenPos = Enemys[0].transform;
         }
         GameObject tempPrefab;
@@ -194,7 +193,6 @@ public class Generator : MonoBehaviour
         Vector3 result = Vector3.zero;
         do
         {
-            checkResult = null;
             result = pos + new Vector3(Random.Range(-range, range), Random.Range(-range, range), 0);
             checkResult = Physics2D.OverlapBox(result, Vector2.one, 0);
 

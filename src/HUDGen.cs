@@ -51,11 +51,9 @@ public class HUDGen : MonoBehaviour
         }
 
         pos.y += height;
-        Vector3 temppos = pos;
-
 
         GameObject tempPrefab;
-        pool.TryGetNextObject(temppos, Quaternion.identity, out tempPrefab);
+        pool.TryGetNextObject(pos, Quaternion.identity, out tempPrefab);
         // Scale is reset before activation because HUD.Init tweens it from an enlarged size.
         tempPrefab.transform.localScale = Vector3.one;
         tempPrefab.SetActive(true);

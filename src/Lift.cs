@@ -370,7 +370,6 @@ public class Lift : MonoBehaviour
         Vector3 result = Vector3.zero;
         do
         {
-            checkResult = null;
             result = pos+new Vector3(Random.Range(-range, range), Random.Range(-range, range), 0);
             
             checkResult = Physics2D.OverlapBox(result, Vector2.one, 0);

@@ -342,7 +342,7 @@ public class MyCharacter : MonoBehaviour
 
         Anim_Weapon.speed = 1 + petValue + GM.m_value(0,0);//공속
 
-        GM.Status_Cri = (float)GM.m_value(0, 1);//치명타
+        GM.Status_Cri = GM.m_value(0, 1);//치명타
 
     }
 
@@ -512,10 +512,10 @@ public class MyCharacter : MonoBehaviour
         }
         GM.ReBGM();
         GM.TempMuteBGM(true);
-        float divideValue = 5;
-        int newWeapon = (int)GM.Lv_Weapon / (int)divideValue;
-        int newArmor = (int)GM.Lv_Armor / (int)divideValue;
-        int newHood = (int)GM.Lv_Hood / (int)divideValue;
+        int divideValue = 5;
+        int newWeapon = GM.Lv_Weapon / divideValue;
+        int newArmor = GM.Lv_Armor / divideValue;
+        int newHood = GM.Lv_Hood / divideValue;
         CurrentWeaponN = newWeapon < Eq_Weapons.Length ? newWeapon : Eq_Weapons.Length - 1;
         CurrentArmorN = newArmor < Eq_Armors.Length ? newArmor : Eq_Armors.Length - 1;
         CurrentHoodN = newHood < Eq_Hoods.Length ? newHood : Eq_Hoods.Length - 1;
@@ -629,9 +629,7 @@ public class MyCharacter : MonoBehaviour
 
             }
 
-            string temp = messages[UnityEngine.Random.Range(0, messages.Length)];
-
-            MsgTalk.text = temp;
+            MsgTalk.text = messages[UnityEngine.Random.Range(0, messages.Length)];
             if (MsgTalk.text != string.Empty)
             {
                 TalkBg.DOKill();
@@ -653,11 +651,10 @@ public class MyCharacter : MonoBehaviour
 
             BigInteger result = 0;
 
-            string temp = GM.MonAtk.ToString();
-            if (temp.Length <= 6)
+            string atkText = GM.MonAtk.ToString();
+            if (atkText.Length <= 6)
             {
-                int tmp = Mathf.CeilToInt(int.Parse(temp) * ran);
-                result = new BigInteger(tmp);
+                result = new BigInteger(Mathf.CeilToInt(int.Parse(atkText) * ran));
             }
             else
             {
@@ -829,7 +826,7 @@ public class MyCharacter : MonoBehaviour
 
     private void SetBuff()
     {
-        if ((float)GM.buffTime_Atk > 0)
+        if (GM.buffTime_Atk > 0)
         {
             GM.buffTime_Atk -= Time.deltaTime / Time.timeScale;
             isBuffAtk = true;
@@ -839,7 +836,7 @@ public class MyCharacter : MonoBehaviour
             isBuffAtk = false;
         }
 
-        if ((float)GM.buffTime_speed > 0)
+        if (GM.buffTime_speed > 0)
         {
             GM.buffTime_speed -= Time.deltaTime / Time.timeScale;
             Time.timeScale = 1.5f;
@@ -850,7 +847,7 @@ public class MyCharacter : MonoBehaviour
             Time.timeScale = 1;
             isBuffSpeed = false;
         }
-        if ((float)GM.buffTime_Coin > 0)
+        if (GM.buffTime_Coin > 0)
         {
             GM.buffTime_Coin -= Time.deltaTime / Time.timeScale;
             isBuffCoin = true;
@@ -1057,8 +1054,7 @@ public class MyCharacter : MonoBehaviour
 
     private Vector3 angle(Vector3 source, Vector3 target)
     {
-        Vector3 r;
-        r = Vector3.zero;
+        Vector3 r = Vector3.zero;
         r.z = Mathf.DeltaAngle(Mathf.Atan2(source.y, source.x) * Mathf.Rad2Deg, Mathf.Atan2(target.y, target.x) * Mathf.Rad2Deg);
         return r;
     }

@@ -71,10 +71,10 @@ public class Popup_Achieve : MonoBehaviour
             Desces[0].text = string.Empty;
         }
 
-        Desces[1].text = Result(1, (int)GM.SkillUseNum, GM.achGoal2);
-        Desces[2].text = Result(2, (int)GM.KillMonNum, GM.achGoal3);
-        Desces[3].text = Result(3, (int)GM.KillBossNum, GM.achGoal4);
-        Desces[4].text = Result(4, (int)GM.CharacterLv, GM.achGoal5);
+        Desces[1].text = Result(1, GM.SkillUseNum, GM.achGoal2);
+        Desces[2].text = Result(2, GM.KillMonNum, GM.achGoal3);
+        Desces[3].text = Result(3, GM.KillBossNum, GM.achGoal4);
+        Desces[4].text = Result(4, GM.CharacterLv, GM.achGoal5);
         Desces[5].text = Result(5, GM.cosnum(), GM.achGoal6);
 
         Desces[6].text = Result(6, GM.petnum(), GM.achGoal7);

@@ -57,9 +57,9 @@ public class Popup_Ascend : MonoBehaviour
         switch (type)
         {
             case 0:
-                if (GM.Fish >= Cost((int)GM.Ascend_Atk_Lv))
+                if (GM.Fish >= Cost(GM.Ascend_Atk_Lv))
                 {
-                    GM.AddFish(-Cost((int)GM.Ascend_Atk_Lv));
+                    GM.AddFish(-Cost(GM.Ascend_Atk_Lv));
                     GM.Ascend_Atk_Lv+=1;
                     GM.BuffSound(0.5f);
                     Fx(0);
@@ -68,9 +68,9 @@ public class Popup_Ascend : MonoBehaviour
                 }
                 break;
             case 1:
-                if (GM.Fish >= Cost((int)GM.Ascend_Skill_Lv))
+                if (GM.Fish >= Cost(GM.Ascend_Skill_Lv))
                 {
-                    GM.AddFish(-Cost((int)GM.Ascend_Skill_Lv));
+                    GM.AddFish(-Cost(GM.Ascend_Skill_Lv));
                     GM.Ascend_Skill_Lv+=1;
                     GM.BuffSound(0.5f);
                     Fx(1);
@@ -78,9 +78,9 @@ public class Popup_Ascend : MonoBehaviour
                 }
                 break;
             case 2:
-                if (GM.Fish >= Cost((int)GM.Ascend_Armor_Lv))
+                if (GM.Fish >= Cost(GM.Ascend_Armor_Lv))
                 {
-                    GM.AddFish(-Cost((int)GM.Ascend_Armor_Lv));
+                    GM.AddFish(-Cost(GM.Ascend_Armor_Lv));
                     GM.Ascend_Armor_Lv+=1;
                     GM.BuffSound(0.5f);
                     Fx(2);
@@ -88,9 +88,9 @@ public class Popup_Ascend : MonoBehaviour
                 }
                 break;
             case 3:
-                if (GM.Fish >= Cost((int)GM.Ascend_Coin_Lv))
+                if (GM.Fish >= Cost(GM.Ascend_Coin_Lv))
                 {
-                    GM.AddFish(-Cost((int)GM.Ascend_Coin_Lv));
+                    GM.AddFish(-Cost(GM.Ascend_Coin_Lv));
                     GM.Ascend_Coin_Lv+=1;
                     GM.BuffSound(0.5f);
                     Fx(3);
@@ -133,8 +133,7 @@ public class Popup_Ascend : MonoBehaviour
     ScottGarland.BigInteger costPerLevel = new ScottGarland.BigInteger(50);
     private ScottGarland.BigInteger Cost(int lv)
     {
-        ScottGarland.BigInteger result = (lv+1) *costPerLevel;
-        return result;
+        return (lv+1) *costPerLevel;
     }
 
     public void Close()
@@ -161,7 +160,7 @@ public class Popup_Ascend : MonoBehaviour
 
             string bCur = string.Empty;
             string bNext = string.Empty;
-            if ((int)GM.Mastery_Point(2)[2] > 0)
+            if (GM.Mastery_Point(2)[2] > 0)
             {
                 bCur = " + "+ (GM.AscendFish(true, current) - GM.AscendFish(false, current));
                 bNext = " + "+ (GM.AscendFish(true, next(current)) - GM.AscendFish(false, next(current)));
@@ -183,7 +182,6 @@ public class Popup_Ascend : MonoBehaviour
 
     private int next(int n)
     {
-        int result = ((int)(n * 0.1f) + 1) * 10;
-        return result;
+        return ((int)(n * 0.1f) + 1) * 10;
     }
 }

@@ -50,7 +50,7 @@ public class Popup_Mastery : MonoBehaviour
 
     int ResetPoint()
     {
-        int usedPoints = (int)GM.CharacterLv - GM.RemainMasteryPoint();
+        int usedPoints = GM.CharacterLv - GM.RemainMasteryPoint();
         return usedPoints*5;
     }
     void OnEnable()

@@ -68,7 +68,7 @@ public class Popup_Store : MonoBehaviour
 
 	public void BuyBuffAtk(bool isAd)
 	{
-		if ((float)GM.buffTime_Atk <= 0)
+		if (GM.buffTime_Atk <= 0)
 		{
 			if (isAd)
 			{
@@ -77,7 +77,7 @@ public class Popup_Store : MonoBehaviour
 			}
 			else
 			{
-				if ((int)GM.Gem >= 10)
+				if (GM.Gem >= 10)
 				{
 
 					GM.AddGem(-10);
@@ -95,7 +95,7 @@ public class Popup_Store : MonoBehaviour
 	}
 	public void BuyBuffCoin(bool isAd)
 	{
-		if ((float)GM.buffTime_Coin <= 0)
+		if (GM.buffTime_Coin <= 0)
 		{
 			if (isAd)
 			{
@@ -104,7 +104,7 @@ public class Popup_Store : MonoBehaviour
 			}
 			else
 			{
-				if ((int)GM.Gem >= 10)
+				if (GM.Gem >= 10)
 				{
 
 					GM.AddGem(-10);
@@ -122,7 +122,7 @@ public class Popup_Store : MonoBehaviour
 	}
 	public void BuyBuffSpeed(bool isAd)
 	{
-		if ((float)GM.buffTime_speed <= 0)
+		if (GM.buffTime_speed <= 0)
 		{
 			if (isAd)
 			{
@@ -132,7 +132,7 @@ public class Popup_Store : MonoBehaviour
 			else
 			{
 
-				if ((int)GM.Gem >= 10)
+				if (GM.Gem >= 10)
 				{
 
 					GM.AddGem(-10);
@@ -178,7 +178,7 @@ public class Popup_Store : MonoBehaviour
 		if (currentTap.Equals(0))
 		{
 			//speed
-			if ((float)GM.buffTime_speed > 0)
+			if (GM.buffTime_speed > 0)
 			{
 				buffLock[(int)Buff_type.Speed].SetActive(true);
 				buffTime[(int)Buff_type.Speed].text = GM.RemainBuffTime((int)Buff_type.Speed);
@@ -192,7 +192,7 @@ public class Popup_Store : MonoBehaviour
 			}
 
 			//atk
-			if ((float)GM.buffTime_Atk > 0)
+			if (GM.buffTime_Atk > 0)
 			{
 				buffLock[(int)Buff_type.Atk].SetActive(true);
 				buffTime[(int)Buff_type.Atk].text = GM.RemainBuffTime((int)Buff_type.Atk);
@@ -206,7 +206,7 @@ public class Popup_Store : MonoBehaviour
 			}
 
 			//coin
-			if ((float)GM.buffTime_Coin > 0)
+			if (GM.buffTime_Coin > 0)
 			{ 
 				buffLock[(int)Buff_type.Coin].SetActive(true);
 				buffTime[(int)Buff_type.Coin].text = GM.RemainBuffTime((int)Buff_type.Coin);
@@ -224,7 +224,7 @@ public class Popup_Store : MonoBehaviour
 
 	BigInteger gemCoin(int n)
 	{
-		BigInteger getCoin = GM.UpgradeCost((int)GM.Lv_Armor) + GM.UpgradeCost((int)GM.Lv_Hood) + GM.UpgradeCost((int)GM.Lv_Weapon);
+		BigInteger getCoin = GM.UpgradeCost(GM.Lv_Armor) + GM.UpgradeCost(GM.Lv_Hood) + GM.UpgradeCost(GM.Lv_Weapon);
 		return getCoin * n;
 	}
 	public void GemtoCoin(int n)
@@ -232,7 +232,7 @@ public class Popup_Store : MonoBehaviour
 		switch (n)
 		{
 			case 0:
-				if ((int)GM.Gem >= 10)
+				if (GM.Gem >= 10)
 				{
 					GM.AddGem(-10);
 					GM.CoinSound2();
@@ -247,7 +247,7 @@ public class Popup_Store : MonoBehaviour
 				break;
 
 			case 1:
-				if ((int)GM.Gem >= 30)
+				if (GM.Gem >= 30)
 				{
 					GM.AddGem(-30);
 					GM.CoinSound2();
@@ -261,7 +261,7 @@ public class Popup_Store : MonoBehaviour
 				}
 				break;
 			case 2:
-				if ((int)GM.Gem >= 100)
+				if (GM.Gem >= 100)
 				{
 					GM.AddGem(-100);
 					GM.CoinSound2();
@@ -284,7 +284,7 @@ public class Popup_Store : MonoBehaviour
 		switch (n)
 		{
 			case 0:
-				if ((int)GM.Gem >= 10)
+				if (GM.Gem >= 10)
 				{
 					GM.AddGem(-10);
 					GM.BuffSound(0.3f);
@@ -296,7 +296,7 @@ public class Popup_Store : MonoBehaviour
 				break;
 
 			case 1:
-				if ((int)GM.Gem >= 30)
+				if (GM.Gem >= 30)
 				{
 					GM.AddGem(-30);
 					GM.BuffSound(0.3f);
@@ -307,7 +307,7 @@ public class Popup_Store : MonoBehaviour
 				}
 				break;
 			case 2:
-				if ((int)GM.Gem >= 200)
+				if (GM.Gem >= 200)
 				{
 					GM.AddGem(-200);
 					GM.BuffSound(0.3f);

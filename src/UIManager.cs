@@ -259,7 +259,6 @@ public class UIManager : MonoBehaviour
     }
 	public void Init()
 	{
-		int mod = GM.Floor % 10;
 		ShowMyResource();
 		CurrentFloor.text = GM.Floor + "F";
 		RemainKill.text = MC.remainEnemyN.ToString ();
@@ -444,7 +443,7 @@ public class UIManager : MonoBehaviour
 	{
 		CoinLabel.text = GM.CurrentMoney ();
 		FishLabel.text = GM.CurrentFish ();
-		GemLabel.text = BigInteger.ChangeMoney ((BigInteger)(int)GM.Gem);
+		GemLabel.text = BigInteger.ChangeMoney ((int)GM.Gem);
 	}
 
 	void LabelUpdate ()

@@ -89,9 +89,9 @@ public class UpgradeMenu : MonoBehaviour {
 		// For Lv_Weapon 12, m_wp is 12/5 = 2 by integer division, so the label reads Lv.3 and the
 		// sub-level reads 2/5.
 		int levelsPerTier = 5;
-		int m_wp = (int)( (int)GM.Lv_Weapon / levelsPerTier *1f);
-		int m_amr = (int)( (int)GM.Lv_Armor / levelsPerTier  *1f);
-		int m_hood = (int)( (int)GM.Lv_Hood / levelsPerTier  *1f);
+		int m_wp = GM.Lv_Weapon / levelsPerTier;
+		int m_amr = GM.Lv_Armor / levelsPerTier;
+		int m_hood = GM.Lv_Hood / levelsPerTier;
 
 		Level_wp.text = "Lv."+(m_wp+1);
 		Value_wp.text = BigInteger.ChangeMoney (GM.Damage);
@@ -105,9 +105,9 @@ public class UpgradeMenu : MonoBehaviour {
 		Value_skill.text = BigInteger.ChangeMoney (GM.SkillDamage);
 		Cost_skill.text = BigInteger.ChangeMoney (GM.SkillDamageCost);
 
-		subLv [0].text = ((int)GM.Lv_Weapon - (m_wp*levelsPerTier) )+"/" + levelsPerTier;
-		subLv [1].text = ((int)GM.Lv_Armor - (m_amr*levelsPerTier) )+"/" + levelsPerTier;
-		subLv [2].text = ((int)GM.Lv_Hood - (m_hood*levelsPerTier) )+"/" + levelsPerTier;
+		subLv [0].text = (GM.Lv_Weapon - (m_wp*levelsPerTier) )+"/" + levelsPerTier;
+		subLv [1].text = (GM.Lv_Armor - (m_amr*levelsPerTier) )+"/" + levelsPerTier;
+		subLv [2].text = (GM.Lv_Hood - (m_hood*levelsPerTier) )+"/" + levelsPerTier;
 
 		// Tiers past the last sprite stay on the final sprite, so the index never runs off the
 		// array.
