@@ -512,10 +512,10 @@ public class MyCharacter : MonoBehaviour
         }
         GM.ReBGM();
         GM.TempMuteBGM(true);
-        int divideValue = 5;
-        int newWeapon = GM.Lv_Weapon / divideValue;
-        int newArmor = GM.Lv_Armor / divideValue;
-        int newHood = GM.Lv_Hood / divideValue;
+        int levelsPerTier = 5;
+        int newWeapon = GM.Lv_Weapon / levelsPerTier;
+        int newArmor = GM.Lv_Armor / levelsPerTier;
+        int newHood = GM.Lv_Hood / levelsPerTier;
         CurrentWeaponN = newWeapon < Eq_Weapons.Length ? newWeapon : Eq_Weapons.Length - 1;
         CurrentArmorN = newArmor < Eq_Armors.Length ? newArmor : Eq_Armors.Length - 1;
         CurrentHoodN = newHood < Eq_Hoods.Length ? newHood : Eq_Hoods.Length - 1;
