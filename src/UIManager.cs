@@ -745,16 +745,16 @@ public class UIManager : MonoBehaviour
         sideBuffs[2].SetActive(MC.isBuffCoin);
         if (MC.isBuffSpeed) 
         {
-            sidebuffT[0].text = GM.RemainBuffTime(0);
+            sidebuffT[0].text = GM.RemainBuffTime((int)Buff_type.Speed);
         }
 
         if (MC.isBuffAtk)
         {
-            sidebuffT[1].text = GM.RemainBuffTime(1);
+            sidebuffT[1].text = GM.RemainBuffTime((int)Buff_type.Atk);
         }
         if (MC.isBuffCoin)
         {
-            sidebuffT[2].text = GM.RemainBuffTime(2);
+            sidebuffT[2].text = GM.RemainBuffTime((int)Buff_type.Coin);
         }
 
         if (!CPShowObj.activeInHierarchy)
