@@ -74,7 +74,7 @@ public class Boss : MonoBehaviour {
     }
     void Init()
     {
-        mapType = (int)GM.MapType;
+        mapType = GM.MapType;
         img_Head.sprite = MC.monHeadsBoss[mapType];
         img_Body.sprite = MC.monBodysBoss[mapType];
         img_Weapon.sprite = MC.monWeaponsBoss[mapType];

@@ -17,7 +17,7 @@ public class Bullet : MonoBehaviour
     private void OnEnable()
     {
         isdone = false;
-        arrow.sprite = MC.monArrows[(int)GM.MapType];
+        arrow.sprite = MC.monArrows[GM.MapType];
     }
     private void OnTriggerEnter2D(Collider2D other)
     {

@@ -120,7 +120,7 @@ public class Monster : MonoBehaviour
     /// </summary>
     private void Init()
     {
-        mapType = (int)GM.MapType;
+        mapType = GM.MapType;
 
 
         // Sprite arrays are indexed by the current map type, so each array needs an entry for

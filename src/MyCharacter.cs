@@ -128,7 +128,7 @@ public class MyCharacter : MonoBehaviour
 
     public void MapSet()
     {
-        TileData.Tileset = maps[(int)GM.MapType];
+        TileData.Tileset = maps[GM.MapType];
     }
 
     private void PetSet()

@@ -64,7 +64,7 @@ public class Popup_Achieve : MonoBehaviour
             Desces[0].text = LocalizeManager.Instance.translate("achievement1") + " Lv." + (GM.AchieveLv[0]+1)
             + "\n ( " + (int)GM.AscendMaxF + "F/" + GM.achGoal1[GM.AchieveLv[0]] + "F )";
 
-            gages[0].fillAmount = (int)GM.AscendMaxF * 1f / GM.achGoal1[GM.AchieveLv[0]];
+            gages[0].fillAmount = GM.AscendMaxF * 1f / GM.achGoal1[GM.AchieveLv[0]];
         }
         else
         {

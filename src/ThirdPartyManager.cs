@@ -110,7 +110,7 @@ public class ThirdPartyManager : MonoBehaviour
     //---------리더보드-----------------
     public void SubmitFloor()
     {
-        Leaderboard.Submit(LeaderboardFloor, (int)GameManager.Instance.MaxFloor);
+        Leaderboard.Submit(LeaderboardFloor, GameManager.Instance.MaxFloor);
     }
 
     public void ShowLeaderboard()
