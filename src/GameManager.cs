@@ -769,7 +769,7 @@ public class GameManager : MonoBehaviour
         {
             ENG = 0.03f;
         }
-        MonCoin = SG + BigInteger.Multiply(SG, (0.5f * (int)Ascend_Coin_Lv) + ENG);     //몬스터 드랍 골드 = 층수*4 + 5층당 20
+        MonCoin = SG + BigInteger.Multiply(SG, (0.5f * Ascend_Coin_Lv) + ENG);     //몬스터 드랍 골드 = 층수*4 + 5층당 20
     }
 
 
